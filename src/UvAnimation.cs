@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class UvAnimation : MonoBehaviour
+{
+    Renderer _renderer;
+    float offset = 0f;
+
+    public float speed = 1f;
+
+    void Start()
+    {
+        _renderer = GetComponent<MeshRenderer>();
+    }
+
+    /// <summary>
+    /// Called for each camera that renders the object, so the scroll only advances while the object
+    /// is being drawn.
+    /// </summary>
+    void OnWillRenderObject()
+    {
+        offset += speed * Time.deltaTime;
+        _renderer.material.SetTextureOffset("_MainTex", new Vector2(offset, 0));
+    }
+}
