@@ -67,6 +67,10 @@ namespace UnityEngine
 
         /// <summary>The UI click of a pointer on this object (the EventSystem's part).</summary>
         public static void Click(GameObject target) => UnityEngine.EventSystems.EventSystem.Click(target);
+        /// <summary>A pointer pressed, released or dragged on this object (touch buttons, joystick).</summary>
+        public static void PointerDown(GameObject target, Vector2 position) => UnityEngine.EventSystems.EventSystem.PointerDown(target, position);
+        public static void PointerUp(GameObject target, Vector2 position) => UnityEngine.EventSystems.EventSystem.PointerUp(target, position);
+        public static void Drag(GameObject target, Vector2 position, Vector2 delta) => UnityEngine.EventSystems.EventSystem.Drag(target, position, delta);
 
         /// <summary>Empties the world as a restart of the player would: every object, routine,
         /// timer, input and service record; time starts at 0; prefs are read again from disk.</summary>
