@@ -25,7 +25,7 @@ public class BearCosmetics : MonoBehaviour
     {
         Debug.Log("组件BearCosmetics--------DisplayCosmetic()=" + unlockId + "; type=" + type);
         // Nothing is applied until the cosmetic list has been filled.
-        if (CosmeticsManager.cosmeticList[0] == null)
+        if (CosmeticsManager.cosmeticList.Count == 0)
         {
             return;
         }

@@ -15,7 +15,7 @@ public class CoinsAnimation : MonoBehaviour
 	public void UpdateCoins()
 	{
 		angles = new byte[transform.childCount];
-		for (byte i = 0; i < transform.childCount; i++)
+		for (int i = 0; i < transform.childCount; i++)
 		{
 			angles[i] = (byte)Random.Range(0, 180);
 		}
@@ -25,7 +25,7 @@ public class CoinsAnimation : MonoBehaviour
 	{
 		// Degrees per frame, rounded to a byte, e.g. 160°/s at 60 fps gives 3.
 		byte rotationStep = (byte)Mathf.RoundToInt(160 * Time.deltaTime);
-		for (byte i = 0; i < transform.childCount; i++)
+		for (int i = 0; i < transform.childCount; i++)
 		{
 			angles[i] += rotationStep;
 			// The spin only covers 0–180° before snapping back to 0.

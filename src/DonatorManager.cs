@@ -88,7 +88,7 @@ public class DonatorManager : MonoBehaviour, IStoreListener
         Debug.Log("组件DonatorManager--------ProcessPurchase()");
 		SaveManager.SetDonator(true);
 		SaveManager.SaveFileToDisk();
-		this.donateButton.interactable = true;
+		this.donateButton.interactable = false;
 		this.DisplayError(string.Empty);
 		for (int i = 0; i < CosmeticsManager.cosmeticList.Count; i++)
 		{

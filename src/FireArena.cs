@@ -139,9 +139,8 @@ public class FireArena : MonoBehaviour
                 }
 
                 nextCoin = Time.time + coinRate;
-                // pos 0–15 maps to a 4x4 grid at offsets -9, -3, 3, 9; pos 6 gives x 3, z -3, and
-                // pos 16 gives x -9, z 15.
-                int pos = Random.Range(0, 17);
+                // pos 0–15 maps to a 4x4 grid at offsets -9, -3, 3, 9; pos 6 gives x 3, z -3.
+                int pos = Random.Range(0, 16);
                 Instantiate(coinsHolder.GetChild(0).gameObject, transform.position + new Vector3(-9 + (pos % 4) * 6, 2, -9 + Mathf.Floor(pos / 4) * 6), Quaternion.identity, coinsHolder);
                 coinsHolder.GetComponent<CoinsAnimation>().UpdateCoins();
             }

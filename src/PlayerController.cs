@@ -368,7 +368,7 @@ public class PlayerController : MonoBehaviour
         // height; the second raycast then confirms a wall face to hang on.
         if (!grabLedge && yVelocity < Mathf.Epsilon && Physics.Raycast(transform.position + transform.forward * 0.5f + Vector3.up * 0.8f, Vector3.down, out hit, 0.6f, (int)groundCheckLayers, QueryTriggerInteraction.Ignore) &&
         Vector3.Dot(hit.normal, Vector3.up) > 0.5f && hit.transform.gameObject.layer != 9 && hit.transform.GetComponent<Rigidbody>() == null && grabbedObject == null && !isDiving && !longJumping && !isKnocked &&
-        !Physics.Raycast(transform.position + Vector3.up, transform.forward, out hit, 0.6f, (int)groundCheckLayers, QueryTriggerInteraction.Ignore))
+        !Physics.Raycast(transform.position + Vector3.up, transform.forward, 0.6f, (int)groundCheckLayers, QueryTriggerInteraction.Ignore))
         {
             // Hanging position is 0.3 below the ledge top, facing the wall normal.
             Vector3 pos = new Vector3(transform.position.x, hit.point.y - 0.3f, transform.position.z);
@@ -962,7 +962,7 @@ public class PlayerController : MonoBehaviour
             {
                 return;
             }
-            else { SetDash(-a * 3); StartCoroutine(KnockAnimation()); }
+            else { SetDash(new Vector3(-a.x, 0, -a.y) * 3); StartCoroutine(KnockAnimation()); }
         }
     }
 
@@ -1186,6 +1186,10 @@ public class PlayerController : MonoBehaviour
         else if (GameObject.Find("Guardian Boss") && GameObject.Find("Guardian Boss").GetComponent<GuardianBoss>().activated)
         {
             GameObject.Find("Guardian Boss").GetComponent<GuardianBoss>().ResumeBoss();
+        }
+        else if (GameObject.Find("Bee Queen") && GameObject.Find("Bee Queen").GetComponent<BeeBoss>().activated)
+        {
+            GameObject.Find("Bee Queen").GetComponent<BeeBoss>().ResumeBoss();
         }
         else GameManager.instance.SwitchMusic(1);
     }

@@ -171,7 +171,9 @@ public class Teleport : MonoBehaviour
     {
         Debug.Log("组件Teleport-------StartShicka()");
         FindObjectOfType<HiveBossCinematic>().LoadArea("Boss 2");
-        FindObjectOfType<PlayableShicka>().Activate();
+        // Shicka has just been activated with her area; Activate waits until her Start has run
+        // next frame, as HiveBossCinematic.LoadRespawnPoints does.
+        FindObjectOfType<PlayableShicka>().Invoke("Activate", 0);
         HiveBossCinematic.respawnPoint = 2;
     }
 

@@ -113,7 +113,7 @@ public class TouchButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             _camera = true;
         }
         else
-        if (type == ButtonType.CameraDrag && Input.GetAxisRaw("RHorizontal") != 0 || Input.GetAxisRaw("RVertical") != 0)
+        if (type == ButtonType.CameraDrag && (Input.GetAxisRaw("RHorizontal") != 0 || Input.GetAxisRaw("RVertical") != 0))
         {
             // Stick input is 150 per second, scaled by frame time.
             cameraDrag.x = (Input.GetAxisRaw("RHorizontal") * 150f) * Time.deltaTime;

@@ -29,9 +29,10 @@ public class TreesManager : MonoBehaviour
         {
             if (fancyLeaves != null)
                 transform.GetChild(i).GetChild(0).GetComponent<MeshRenderer>().material = !hdMode ? fastLeaves : fancyLeaves;
-            if (!hdMode)
+            if (!hdMode && startVerticies != null)
             {
-                // Fast mode puts the original vertices back on each tree.
+                // Fast mode puts the original vertices back on each tree (none were kept in the
+                // intro, or before Start).
                 transform.GetChild(i).GetChild(0).GetComponent<MeshFilter>().mesh.vertices = startVerticies;
             }
         }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity Ads service (UnityEngine.Advertisements: Advertisement, ShowOptions,
 // ShowResult): no ad network. After Initialize every placement is ready, and Show "plays" the ad
-// at once and reports it watched to the end (ShowResult.Finished) before returning.
+// at once and reports it watched to the end (ShowResult.Finished) on the next frame.
 // UnityAdsRecord keeps what was asked, for tests.
 using System;
 using System.Collections.Generic;
@@ -40,13 +40,24 @@ namespace UnityEngine.Advertisements
                 UnityAdsRecord.Shows.Add(placementId);
             Debug.Log($"Unity Ads (stand-in): show {placementId}: {result}");
             isShowing = result == ShowResult.Finished;
-            try
+            Pending.Add((options?.resultCallback, result));
+        }
+
+        // As on a device, the ad plays on after Show returns: its result comes on the next frame.
+        internal static readonly List<(Action<ShowResult> callback, ShowResult result)> Pending = new List<(Action<ShowResult>, ShowResult)>();
+
+        /// <summary>Called by the engine each frame: ends the ads shown since the last frame.</summary>
+        internal static void DeliverResults()
+        {
+            if (Pending.Count == 0)
+                return;
+            var due = Pending.ToArray();
+            Pending.Clear();
+            isShowing = false;
+            foreach (var (callback, result) in due)
             {
-                options?.resultCallback?.Invoke(result);
-            }
-            finally
-            {
-                isShowing = false;
+                try { callback?.Invoke(result); }
+                catch (Exception e) { EngineHost.LogException(e); }
             }
         }
     }
@@ -67,6 +78,7 @@ namespace UnityEngine.Advertisements
             GameId = null;
             TestMode = false;
             Shows.Clear();
+            Advertisement.Pending.Clear();
         }
     }
 }

@@ -495,6 +495,8 @@ namespace UnityEngine
             finally { building = false; }
             foreach (GameObject go in objects.Skip(first).ToList())
                 if (!go.destroyed && go.activeInHierarchy) Activated(go);
+            // What the new scene's Awake destroyed (a singleton's later copy) goes before any Start.
+            RunDestroys();
         }
 
         // ----- the frame -----
@@ -502,6 +504,7 @@ namespace UnityEngine
         static void Frame()
         {
             Time.BeginFrame(frameDelta);
+            UnityEngine.Advertisements.Advertisement.DeliverResults();
             RunStarts();
             while (Time.NextFixedStep())
             {
