@@ -17,7 +17,8 @@ public static partial class Scenes
     {
         GameplayRig(HubStart);
         // HubManager shows and hides the bear's Shicka under this exact name.
-        Kit.At("Player/bear/body/Shicka").name = "shicka";
+        Transform shicka = Kit.At("Player/bear/body").transform.Find("Shicka");
+        if (shicka != null) shicka.name = "shicka";
         GameManager gm = Kit.At(GM).GetComponent<GameManager>();
 
         Kit.At("Hub/Ground", new Vector3(60, -1.43f, -30));
@@ -31,7 +32,7 @@ public static partial class Scenes
         Kit.Off("Prefabs", "Hub UI/Holding Helper", "Hub UI/Donation", "Hub UI/Shop", "Hub UI/Coin Detector Dialog",
             "Hub UI/Start Level", "Hub UI/Hive", "Hub UI/Replay Dialog", "Hub UI/Logo", "Hub UI/Arcade",
             "Hub UI/News", "Hub UI/Changelog", "Studio UI/Main/Buy Item", "Studio UI/Case Opening",
-            "Studio UI/Case Opening/Win", "Signs/Welcome/Help", "News Board/Help");
+            "Studio UI/Case Opening/Win", "Signs/Welcome/Help", "Bears/Bear 1/bear sign/Help", "News Board/Help");
     }
 
     static void HubUI(GameManager gm)

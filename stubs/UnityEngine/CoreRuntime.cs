@@ -78,7 +78,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in objects.ToList()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); routines.Clear(); invokes.Clear(); destroys.Clear(); scenes.Clear();
-            Errors.Clear(); pendingScene = null; QuitRequested = false; activeScene = default;
+            Errors.Clear(); pendingScene = null; QuitRequested = false; activeScene = default; frameDelta = 1f / 60f;
             Time.ResetClock();
             Input.Clear();
             Physics.ResetState();

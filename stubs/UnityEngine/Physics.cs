@@ -237,16 +237,18 @@ namespace UnityEngine
         {
             foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>()) body.Integrate(Time.fixedDeltaTime);
             Collider[] live = Object.FindObjectsOfType<Collider>().Where(c => c.Live).ToArray();
+            Rigidbody[] bodies = live.Select(c => c.attachedRigidbody).ToArray();
+            Bounds[] boxes = live.Select(c => c.bounds).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < live.Length; i++)
                 for (int j = i + 1; j < live.Length; j++)
                 {
                     Collider a = live[i], b = live[j];
                     if (!a.isTrigger && !b.isTrigger) continue;
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody ra = bodies[i], rb = bodies[j];
                     if ((ra == null && rb == null) || (ra != null && ra == rb)) continue;
                     if (GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) || ignoredPairs.Contains((a, b))) continue;
-                    if (a.bounds.Intersects(b.bounds)) now.Add((a, b));
+                    if (boxes[i].Intersects(boxes[j])) now.Add((a, b));
                 }
             foreach (var pair in now)
                 SendPair(pair, touching.Contains(pair) || touching.Contains((pair.Item2, pair.Item1)) ? "OnTriggerStay" : "OnTriggerEnter");

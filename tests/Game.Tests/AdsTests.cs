@@ -229,6 +229,38 @@ public class AdsTests : GameTest
     }
 
     [Fact]
+    public void A3_BannerAndIconShowEverySixtySecondsOfGameTime()
+    {
+        AdsScene();
+        EngineHost.Wait(59.5f);
+        Assert.Equal(0, ChannelSdkRecord.Shows("1"));
+        EngineHost.Wait(1f);
+        Assert.Equal((1, 1), (ChannelSdkRecord.Shows("1"), ChannelSdkRecord.Shows("5")));
+        Time.timeScale = 0;
+        EngineHost.Wait(61f);
+        Assert.Equal(1, ChannelSdkRecord.Shows("1"));
+    }
+
+    [Theory]
+    [InlineData("1", 1)]
+    [InlineData("0", 0)]
+    [InlineData(null, 0)]
+    public void A4_EscapeShowsTheExitInterstitialOnlyWhenAllowedAndAlwaysCallsOnExit(string control, int interstitials)
+    {
+        int port = FreePort();
+        HttpListener server = control == null ? null : AdControlServer.Start(port, control);
+        AdsManager ads = AdsScene($"http://127.0.0.1:{port}/");
+        AwaitControl(ads, control == null ? 40 : 400);
+        server?.Close();
+        Assert.Equal(control ?? "", ads.isCanAttack);
+        Input.PressKey(KeyCode.Escape);
+        EngineHost.Step();
+        Assert.Equal(interstitials, ChannelSdkRecord.Shows("2"));
+        Assert.Equal(1, ChannelSdkRecord.ExitCalls);
+        Assert.False(ChannelSdkRecord.AdDestroys.ContainsKey("6"));
+    }
+
+    [Fact]
     public void A5_HubGetsFiveMailboxCopiesAtTheirSpots()
     {
         Play("hub");
@@ -307,38 +339,6 @@ public class AdsTests : GameTest
         Assert.Empty(EngineHost.Errors);
     }
 
-    [Theory]
-    [InlineData("1", 1)]
-    [InlineData("0", 0)]
-    [InlineData(null, 0)]
-    public void A4_EscapeShowsTheExitInterstitialOnlyWhenAllowedAndAlwaysCallsOnExit(string control, int interstitials)
-    {
-        int port = FreePort();
-        HttpListener server = control == null ? null : AdControlServer.Start(port, control);
-        AdsManager ads = AdsScene($"http://127.0.0.1:{port}/");
-        AwaitControl(ads, control == null ? 40 : 400);
-        server?.Stop();
-        Assert.Equal(control ?? "", ads.isCanAttack);
-        Input.PressKey(KeyCode.Escape);
-        EngineHost.Step();
-        Assert.Equal(interstitials, ChannelSdkRecord.Shows("2"));
-        Assert.Equal(1, ChannelSdkRecord.ExitCalls);
-        Assert.False(ChannelSdkRecord.AdDestroys.ContainsKey("6"));
-    }
-
-    [Fact]
-    public void A3_BannerAndIconShowEverySixtySecondsOfGameTime()
-    {
-        AdsScene();
-        EngineHost.Wait(59.5f);
-        Assert.Equal(0, ChannelSdkRecord.Shows("1"));
-        EngineHost.Wait(1f);
-        Assert.Equal((1, 1), (ChannelSdkRecord.Shows("1"), ChannelSdkRecord.Shows("5")));
-        Time.timeScale = 0;
-        EngineHost.Wait(61f);
-        Assert.Equal(1, ChannelSdkRecord.Shows("1"));
-    }
-
     [Fact]
     public void A7_AdButtonCountsDownThenFollowsAdReady()
     {
@@ -357,22 +357,6 @@ public class AdsTests : GameTest
         Assert.Equal("免费100金币", label.text);
         Assert.True(AdsManager.adReady);
         Assert.True(b.interactable);
-    }
-
-    [Fact]
-    public void A9_AnyOtherRewardNameGoesToUnityAdsAndGrantsNothing()
-    {
-        AdsManager ads = AdsScene();
-        EngineHost.Wait(1.1f);
-        Assert.True(AdsManager.adReady);
-        ads.ShowAd("freeSkin");
-        Assert.Equal(new[] { "rewardedVideo" }, UnityAdsRecord.Shows);
-        Assert.True(AdsManager.adRunning && Advertisement.isShowing && !AdsManager.adReady);
-        EngineHost.Step();
-        Assert.False(AdsManager.adRunning);
-        Assert.Equal(0, ChannelSdkRecord.Shows("3"));
-        EngineHost.Wait(1.1f);
-        Assert.True(AdsManager.adReady);
     }
 
     [Fact]
@@ -406,7 +390,29 @@ public class AdsTests : GameTest
             "InitiatePurchase donator", "ConstructProductInfo donator", "InitiatePurchase donator", "startWKP", "ConstructProductInfo a" },
             ChannelSdkRecord.Calls.Select(c => c.Substring("ChannelControl.".Length)));
         Assert.Equal(new[] { "hi" }, ChannelSdkRecord.Tips);
+        var ad = new RALRARIO.Ads.Common.ChannelAdsClient();
+        ad.OnAdClosed += (s, e) => seen.Add("closed");
+        ad.CreateChannelAds(new object[] { "2", "id" });
+        ad.ShowChannelAds();
+        ad.DestroyChannelAds();
+        Assert.Equal((1, 1), (ChannelSdkRecord.Shows("2"), ChannelSdkRecord.AdDestroys["2"]));
         Assert.Equal(new[] { "initFailed store unavailable (stand-in)", "failed store unavailable (stand-in)",
-            "failed store unavailable (stand-in)", "success ok", "resume donator", "initOk " }, seen);
+            "failed store unavailable (stand-in)", "success ok", "resume donator", "initOk ", "closed" }, seen);
+    }
+
+    [Fact]
+    public void A9_AnyOtherRewardNameGoesToUnityAdsAndGrantsNothing()
+    {
+        AdsManager ads = AdsScene();
+        EngineHost.Wait(1.1f);
+        Assert.True(AdsManager.adReady);
+        ads.ShowAd("freeSkin");
+        Assert.Equal(new[] { "rewardedVideo" }, UnityAdsRecord.Shows);
+        Assert.True(AdsManager.adRunning && Advertisement.isShowing && !AdsManager.adReady);
+        EngineHost.Step();
+        Assert.False(AdsManager.adRunning);
+        Assert.Equal(0, ChannelSdkRecord.Shows("3"));
+        EngineHost.Wait(1.1f);
+        Assert.True(AdsManager.adReady);
     }
 }

@@ -1,5 +1,4 @@
-// Hub, studio and arcade (jobs H1-H7): the host's "hub", and an "arcade" scene built here on the
-// shared rig as the notes describe it (exit door, parkour, race, coin holder).
+// Hub, studio and arcade (H1-H7): the host's "hub", and an "arcade" built here on the shared rig.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -41,15 +40,13 @@ public class HubTests : GameTest
         Hub(s => { s.coins = 321; s.savedBears[0] = s.savedBears[2] = true; s.bestTimes[0] = 5000; s.bestTimes[1] = 2500; s.bestTimes[9] = 1000; });
         Assert.Equal(new[] { true, false, true, false }, new[] { 1, 2, 3, 24 }.Select(i => On("Bears/Bear " + i)));
         Transform table = Find(Level + "/BearInfo Table").transform;
-        Assert.Equal(9, table.childCount);
-        Assert.Equal(new Vector2(0, -120), table.GetChild(3).GetComponent<RectTransform>().anchoredPosition);
+        Assert.Equal((9, new Vector2(0, -120)), (table.childCount, table.GetChild(3).GetComponent<RectTransform>().anchoredPosition));
         Assert.Equal(Color.white, table.GetChild(2).GetComponent<Image>().color);
         Transform stand = Find("Trophies/Level 1").transform;
         Assert.Equal(new[] { 1, 1, 0 }, new[] { 1, 2, 3 }.Select(i => Find("Trophies/Level " + i).transform.childCount));
         Assert.Equal(3f, Vector3.Distance(stand.GetChild(0).position, stand.position), 1);
         Assert.Equal("x321", TextAt(CoinLabel));
-        Assert.Equal(100, Social.ReportedProgress["ACHIEVEMENT_ID_FIRST_GOLD_BEAR"]);
-        Assert.Equal(10, Social.ReportedProgress["ACHIEVEMENT_ID_GOLD_BEARS"]);
+        Assert.Equal((100d, 10d), (Social.ReportedProgress["ACHIEVEMENT_ID_FIRST_GOLD_BEAR"], Social.ReportedProgress["ACHIEVEMENT_ID_GOLD_BEARS"]));
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -99,9 +96,7 @@ public class HubTests : GameTest
         EngineHost.Step(60);
         Input.SetAxis("Vertical", 0);
         Assert.True(On(Level) && Pinned && !On(PlayerUI));
-        Assert.Equal("最多金币 : 42/150", TextAt(Level + "/Info"));
-        Assert.Equal("海龟村", TextAt(Level + "/Title"));
-        Assert.Equal("开始!", TextAt(Level + "/GO/Text"));
+        Assert.Equal(new[] { "最多金币 : 42/150", "海龟村", "开始!" }, new[] { "/Info", "/Title", "/GO/Text" }.Select(t => TextAt(Level + t)));
         Transform table = Find(Level + "/BearInfo Table").transform;
         Assert.Equal(new[] { "熊一", "00:50.00", "01:30" }, Enumerable.Range(0, 3).Select(i => table.GetChild(1).GetChild(i).GetComponent<Text>().text));
         Assert.Equal("???", table.GetChild(2).GetChild(0).GetComponent<Text>().text);
@@ -275,8 +270,8 @@ public class HubTests : GameTest
         Assert.All(Enumerable.Range(0, 58), i => Assert.Equal(i, CosmeticsManager.GetFromUnlockId(List[i].unlockId)));
         Assert.Equal(-1, CosmeticsManager.GetFromUnlockId(0));
         Cosmetic crown = List[CosmeticsManager.GetFromUnlockId(7)], polar = List[CosmeticsManager.GetFromUnlockId(14)];
-        Assert.Equal(("王冠", "Gold Coin", true), (crown.name, crown.material.name, crown.model != null));
-        Assert.Equal(("北极熊", "Polar Bear", true), (polar.name, polar.material.name, polar.model == null));
+        Assert.Equal(("王冠", "Gold Coin", "北极熊", "Polar Bear"), (crown.name, crown.material.name, polar.name, polar.material.name));
+        Assert.True(crown.model != null && polar.model == null);
         Assert.NotNull(CosmeticsManager.defaultSkin);
     }
 
@@ -459,14 +454,15 @@ public class HubTests : GameTest
     {
         Hub(s => s.savedBears[0] = true);
         Enter("Bears/Bear 1/bear sign");
-        Assert.True(On("Bears/Bear 1/bear sign/Help"));
-        Assert.Equal("按攻击键阅读", Find("Bears/Bear 1/bear sign/Help").GetComponent<TextMesh>().text);
+        GameObject help = Find("Bears/Bear 1/bear sign/Help");
+        Assert.True(help.activeSelf);
+        Assert.Equal("按攻击键阅读", help.GetComponent<TextMesh>().text);
         EngineHost.Step(30);
         Input.PressButton("Attack");
         EngineHost.Step(2);
         Assert.True(CinematicManager.instance.isRunning);
         Assert.Equal("熊一", TextAt("GameManager/Canvas/Cinematic/Text Background/Character Text"));
-        Assert.False(On("Bears/Bear 1/bear sign/Help"));
+        Assert.False(help.activeSelf);
     }
 
     [Fact]

@@ -57,6 +57,7 @@ public class LevelTests : GameTest
         Assert.Equal(hubButton, Find(PM + "/Main/Container/Hub").GetComponent<Button>().interactable);
         Assert.Equal(hubKey, Find(PM + "/Main/Container/Hub/Text").GetComponent<TranslateUI>().key);
     }
+
     // L2
     [Theory]
     [InlineData(0, "Inputs")]
@@ -412,6 +413,11 @@ public class LevelTests : GameTest
         Assert.False(CoinDoor.openedThisGame);
         Assert.Null(Find("Coin Door/Display"));
         Assert.Equal((false, true), (Find("Cages/Cage 2").GetComponent<BearCage>().emptyCage, Active("Cages/Cage 2/Bear")));
+        GameManager.coinCount = 140;
+        PlayerController.t.position = Find("Cages/Cage 8").transform.position + new Vector3(0, 0.93f, 0);
+        Input.PressButton("Attack");
+        EngineHost.Wait(0.3f);
+        Assert.Equal((true, true), (Active(End), SaveManager.GetCurrentSave().savedBears[7]));
         Clean();
     }
 

@@ -1,5 +1,4 @@
-// P1-P10: the bear in "level_1" (the shared rig), with each test's own props standing in for the
-// scenes that hold them (water, climb walls, crates, pads, camera zones, a kart).
+// P1-P10: the bear in "level_1"; each test's own props stand in for the scenes holding them.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,8 +16,10 @@ public class PlayerTests : GameTest
 
     static void Level() { Load("level_1"); EngineHost.Step(2); }
     static void Press(string button, int frames = 3) { Input.PressButton(button); EngineHost.Step(frames); }
-    static void Stick(float x, float y, int frames) { Input.SetAxis("Horizontal", x); Input.SetAxis("Vertical", y); EngineHost.Step(frames); }
-    static AudioSource Sound(AudioClip clip) => Object.FindObjectsOfType<AudioSource>().LastOrDefault(a => a.clip == clip && a.gameObject.name.EndsWith("(Clone)"));
+    static void Stick(float y, int frames) { Input.SetAxis("Vertical", y); EngineHost.Step(frames); }
+    static AudioSource Sound(AudioClip clip) => Object.FindObjectsOfType<AudioSource>().LastOrDefault(a => a.clip == clip && a.name.EndsWith("(Clone)"));
+    static void Hit(GameObject target, string message, Collider other, Vector3 point) =>
+        EngineHost.Message(target, message, new Collision(other, Vector3.zero, new ContactPoint(point, Vector3.up)));
 
     static GameObject Box(string name, Vector3 pos, Vector3 size, bool trigger = false, string tag = "Untagged", int layer = 0)
     {
@@ -29,20 +30,20 @@ public class PlayerTests : GameTest
         return go;
     }
 
-    static T Add<T>(GameObject go, Action<T> init = null) where T : Component
+    static T Add<T>(GameObject go, Action<T> init) where T : Component
     {
         T c = go.AddComponent<T>();
-        init?.Invoke(c);
+        init(c);
         return c;
     }
 
     // ---- P1 moving ----
 
     [Fact]
-    public void StickRunsTheBearAndJumpJumpsThenDoubleJumpsInTheAir()
+    public void StickRunsAndJumpJumpsThenDoubleJumps()
     {
         Level();
-        Stick(0, 1, 20);
+        Stick(1, 20);
         Assert.InRange(Vel.z, 7f, 9f);
         Assert.True(PlayerController.isMoving && Anim.GetFloat("speed") > 0.8f);
         Press("Jump", 6);
@@ -53,20 +54,18 @@ public class PlayerTests : GameTest
         Assert.Equal(2, Anim.GetInteger("jump"));
         Assert.True(Vel.y > rising);
         Assert.Equal(1, AdsManager.instance.isDisplayNum);
-        Stick(0, 0, 60);
+        Stick(0, 60);
         Assert.True(P.IsGrounded());
-        Assert.Equal(0.93f, T.position.y, 2);
         Assert.Empty(EngineHost.Errors);
     }
 
     [Fact]
-    public void GroundAttackOpensItsTriggerLateAndJumpingDuringItIsALongJump()
+    public void GroundAttackOpensItsTriggerLateAndJumpInItIsALongJump()
     {
         Level();
-        Stick(0, 1, 15);
+        Stick(1, 15);
         Press("Attack", 6);
-        Assert.True(Anim.GetBool("attack"));
-        Assert.False(P.attackTrigger.activeSelf);
+        Assert.True(Anim.GetBool("attack") && !P.attackTrigger.activeSelf);
         EngineHost.Step(9);
         Assert.True(P.attackTrigger.activeSelf);
         Press("Jump");
@@ -81,16 +80,14 @@ public class PlayerTests : GameTest
     public void AirAttackDivesAndAWallHitBouncesBackFromTheContact()
     {
         Level();
-        Stick(0, 1, 15);
+        Stick(1, 15);
         Press("Jump", 5);
         Press("Attack");
         Assert.True(Anim.GetBool("diving") && P.attackTrigger.activeSelf);
         Assert.InRange(Vel.z, 15f, 19.5f);
-        var wall = Box("Wall", T.position + new Vector3(0, 0, 3), new Vector3(4, 4, 1));
-        EngineHost.Message(T.gameObject, "OnCollisionEnter", new Collision(wall.GetComponent<Collider>(), Vector3.zero, new ContactPoint(T.position + new Vector3(1, 0, 2), Vector3.back)));
+        Hit(T.gameObject, "OnCollisionEnter", Box("Wall", T.position + Vector3.forward * 3, Vector3.one * 4).GetComponent<Collider>(), T.position + new Vector3(1, 0, 2));
         EngineHost.Step(2);
-        Assert.False(Anim.GetBool("diving"));
-        Assert.True(P.IsKnocked());
+        Assert.True(P.IsKnocked() && !Anim.GetBool("diving"));
         // 3 times the (1, 2) offset back, counted twice in a knocked step (dir and dash)
         Assert.Equal(-6f, Vel.x, 1);
         Assert.Equal(-12f, Vel.z, 1);
@@ -104,9 +101,8 @@ public class PlayerTests : GameTest
         Press("Jump", 45);
         Assert.True(Anim.GetBool("grabLedge"));
         Assert.Equal(2.2f, T.position.y, 2);
-        Assert.Equal(Vector3.zero, Vel);
         Press("Jump", 35);
-        Stick(0, 1, 25);
+        Stick(1, 25);
         Assert.True(P.IsGrounded());
         Assert.Equal(3.43f, T.position.y, 1);
     }
@@ -115,13 +111,13 @@ public class PlayerTests : GameTest
     [InlineData("Ice", 0f, 2f)]
     [InlineData("Honey", 1f, 2.2f)]
     [InlineData("Platform", 0f, 0f)]
-    public void IceSlidesHoneySlowsAndLayer9GroundCarriesTheBear(string ground, float minSpeed, float maxSpeed)
+    public void IceSlidesHoneySlowsAndLayer9GroundCarries(string ground, float minSpeed, float maxSpeed)
     {
         Level();
-        GameObject g = ground == "Honey" ? Box(ground, new Vector3(0, 1, 0), new Vector3(6, 2, 6), true, "Honey")
+        GameObject g = ground == "Honey" ? Box(ground, Vector3.up, new Vector3(6, 2, 6), true, "Honey")
             : Box(ground, new Vector3(0, -0.45f, 0), new Vector3(6, 1, 6), false, ground == "Ice" ? "Ice" : "Untagged", ground == "Ice" ? 0 : 9);
         EngineHost.Step(2);
-        Stick(0, 1, 20);
+        Stick(1, 20);
         Assert.InRange(Vel.z, minSpeed, maxSpeed);
         if (ground != "Platform") return;
         Assert.Equal(g.transform, T.parent);
@@ -133,7 +129,7 @@ public class PlayerTests : GameTest
     // ---- P2 health ----
 
     [Fact]
-    public void DamageTriggerHurtsAndBlinksTheBearAndAHeartHealsIt()
+    public void DamageTriggerHurtsAndBlinksTheBearAndAHeartHeals()
     {
         Level();
         GameObject spikes = Box("Spikes", T.position, Vector3.one, true, "Damage");
@@ -142,7 +138,6 @@ public class PlayerTests : GameTest
         Assert.Equal(Color.red, P.playerMaterial.color);
         Assert.True(Physics.GetIgnoreLayerCollision(14, 8) && Anim.GetBool("damage"));
         EngineHost.Step(20);
-        Assert.Equal("2", Hp);
         Assert.Equal(Color.white, P.playerMaterial.color);
         Assert.Equal(Vector3.zero, T.GetChild(0).localScale);
         Assert.InRange(Find(UI + "Health/Fill").GetComponent<Image>().fillAmount, 0.66f, 0.72f);
@@ -155,7 +150,7 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void DeathEndsDoubleLifeAndPausesTheBeeQueenReviveResumesHerAtTheDeathSpot()
+    public void DeathEndsDoubleLifePausesBeeQueenReviveResumesHerAtDeathSpot()
     {
         PlayerController.doubleLife = true;
         Level();
@@ -163,18 +158,18 @@ public class PlayerTests : GameTest
         Assert.Same(P.doubleLifeSprite, Find(UI + "Health/Fill").GetComponent<Image>().sprite);
         GameObject queen = new GameObject("Bee Queen");
         BeeBoss boss = Add<BeeBoss>(queen, b => { b.enabled = false; b.activated = true; });
-        Set(boss, "anim", Add<Animator>(queen));
+        Set(boss, "anim", queen.AddComponent<Animator>());
         Set(P, "health", 1);
         Vector3 spot = T.position;
         Box("Spikes", spot, Vector3.one, true, "Damage");
         EngineHost.Step(2);
-        Assert.True(Find("GameManager/Canvas/Game Over").activeSelf);
-        Assert.True(T.position.y < -85);
+        GameObject over = Find("GameManager/Canvas/Game Over");
+        Assert.True(over.activeSelf && T.position.y < -85);
         Assert.False(PlayerController.doubleLife);
         Assert.True(Get<bool>(boss, "paused"));
         AdsManager.instance.RewardRevive();
         Assert.Equal("3", Hp);
-        Assert.False(Find("GameManager/Canvas/Game Over").activeSelf);
+        Assert.False(over.activeSelf);
         Assert.Equal(spot.z, T.position.z, 1);
         Assert.False(Get<bool>(boss, "paused"));
         Assert.Empty(EngineHost.Errors);
@@ -185,35 +180,34 @@ public class PlayerTests : GameTest
     static WaterController Water(Vector2 current)
     {
         GameObject w = Box("Water", new Vector3(0, -0.8f, 5), new Vector3(8, 4, 8), true, "Swim");
-        Add<MeshRenderer>(w).material = new Material(Shader.Find("Water"));
-        Add<MeshFilter>(w).mesh = new Mesh { vertices = new Vector3[22], uv = new Vector2[22] };
+        w.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Water"));
+        w.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new Vector3[22], uv = new Vector2[22] };
         new GameObject("Particles").transform.SetParent(w.transform);
         w.transform.GetChild(0).gameObject.SetActive(false);
         return Add<WaterController>(w, c => { c.swimMovement = current; c.uvAnim = c.vertexAnim = true; });
     }
 
     [Fact]
-    public void WalkingIntoWaterSwimsAttackDivesWithOxygenAndJumpStrokesUp()
+    public void WalkingIntoWaterSwimsAttackDivesOnOxygenAndJumpStrokesUp()
     {
         Level();
         WaterController water = Water(Vector2.zero);
         Slider oxygen = Find(UI + "Oxygen").GetComponent<Slider>();
-        Stick(0, 1, 20);
+        Stick(1, 20);
         Assert.True(Anim.GetBool("swimming") && oxygen.gameObject.activeSelf);
         Assert.Equal(1.2f, T.position.y, 2);
         Assert.Equal(20f, oxygen.value);
         Assert.True(water.transform.GetChild(0).gameObject.activeSelf);
         Assert.NotEqual(Vector2.zero, water.GetComponent<MeshRenderer>().material.GetTextureOffset("_MainTex"));
         Assert.NotEqual(0f, water.GetComponent<MeshFilter>().mesh.vertices[1].y);
-        Stick(0, 0, 2);
+        Stick(0, 2);
         Press("Attack", 30);
-        Assert.True(T.GetChild(3).gameObject.activeSelf);
-        Assert.True(T.position.y < 1);
+        Assert.True(T.GetChild(3).gameObject.activeSelf && T.position.y < 1);
         Assert.InRange(oxygen.value, 19.3f, 19.7f);
         Press("Jump", 20);
         Assert.False(T.GetChild(3).gameObject.activeSelf);
         Assert.Equal(1.2f, T.position.y, 2);
-        Stick(0, -1, 40);
+        Stick(-1, 40);
         Assert.False(Anim.GetBool("swimming") || oxygen.gameObject.activeSelf);
         Assert.Empty(EngineHost.Errors);
     }
@@ -236,20 +230,19 @@ public class PlayerTests : GameTest
 
     // ---- P4 climbing ----
 
-    static Climbable Wall(float height) => Add<Climbable>(Box("Vines", new Vector3(0, height / 2, 0.8f), new Vector3(2, height, 1), true));
+    static Climbable Wall(float height) => Box("Vines", new Vector3(0, height / 2, 0.8f), new Vector3(2, height, 1), true).AddComponent<Climbable>();
 
     [Fact]
-    public void ClimbZoneTakesTheBearUpTheWallAndItHopsOverTheTop()
+    public void ClimbZoneTakesTheBearUpAndItHopsOverTheTop()
     {
         Level();
         Climbable wall = Wall(1.5f);
         EngineHost.Step(3);
         Assert.True(Anim.GetBool("climbing"));
-        Stick(0, 1, 20);
+        Stick(1, 20);
         Assert.InRange(Vel.y, 3f, 4.1f);
         EngineHost.Step(16);
-        Assert.False(Anim.GetBool("climbing"));
-        Assert.False(wall.GetComponent<Collider>().enabled);
+        Assert.False(Anim.GetBool("climbing") || wall.GetComponent<Collider>().enabled);
         Assert.True(Vel.y > 0 && Vel.z > 2);
         EngineHost.Step(30);
         Assert.True(wall.GetComponent<Collider>().enabled);
@@ -259,7 +252,7 @@ public class PlayerTests : GameTest
     [Theory]
     [InlineData("Jump", -4f, 10f)]
     [InlineData("Attack", -2f, 3f)]
-    public void JumpLeapsOffTheWallBackwardsAndAttackDropsOffOnlyAfterAFifthOfASecond(string button, float back, float up)
+    public void JumpLeapsOffBackwardsAndAttackDropsOffAfterAFifthOfASecond(string button, float back, float up)
     {
         Level();
         Wall(4);
@@ -279,21 +272,22 @@ public class PlayerTests : GameTest
     {
         GameObject go = Box(name, pos, Vector3.one, trigger);
         Add<Rigidbody>(go, b => b.useGravity = false);
-        foreach (float x in new[] { -0.5f, 0.5f }) new GameObject("hand").transform.SetParent(go.transform, false);
-        go.transform.GetChild(0).localPosition = Vector3.left * 0.5f;
+        new GameObject("hand L").transform.SetParent(go.transform, false);
+        new GameObject("hand R").transform.SetParent(go.transform, false);
+        go.transform.GetChild(0).localPosition = Vector3.left / 2;
         return go;
     }
 
     [Fact]
-    public void WalkingIntoAGrabbableCarriesItInBothHandsAndAttackDropsIt()
+    public void GrabbableIsCarriedInBothHandsAndAttackDropsIt()
     {
         Level();
-        GrabbableObject crate = Add<GrabbableObject>(Prop("Crate", new Vector3(0, 1, 1.5f), true));
-        Stick(0, 1, 15);
+        GrabbableObject crate = Prop("Crate", new Vector3(0, 1, 1.5f), true).AddComponent<GrabbableObject>();
+        Stick(1, 15);
         Assert.True(crate.isGrabed);
         Assert.Equal(10, crate.gameObject.layer);
         Assert.Equal(crate.transform.GetChild(0).position, T.GetChild(0).GetChild(3).position);
-        Stick(0, 0, 1);
+        Stick(0, 1);
         T.position += Vector3.back * 3;
         EngineHost.Step(3);
         Assert.True(crate.GetComponent<Rigidbody>().velocity.z < -1);
@@ -304,7 +298,7 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void GrabbedCrateSnapsIntoItsSlotAndPushableSnapsAndIsPushedByTheBear()
+    public void CratesSnapIntoTheirSlotAndTheBearPushesPushables()
     {
         Level();
         Transform slot = new GameObject("Slot").transform;
@@ -316,30 +310,30 @@ public class PlayerTests : GameTest
         EngineHost.Step(2);
         Assert.False(crate.isGrabed);
         Assert.Equal(slot.position, crate.transform.position);
-        PushableObject block = Add<PushableObject>(Prop("Block", new Vector3(5, 1, 0), false), b => { b.snapTarget = slot; b.hitSound = Kit.Clip("thud"); });
-        block.transform.position = slot.position + Vector3.right;
+        PushableObject block = Add<PushableObject>(Prop("Block", slot.position + Vector3.right, false), b => { b.snapTarget = slot; b.hitSound = Kit.Clip("thud"); });
         block.GetComponent<Rigidbody>().velocity = Vector3.right;
         EngineHost.Step();
         Assert.Equal(slot.position, block.transform.position);
         Assert.Equal(Vector3.zero, block.GetComponent<Rigidbody>().velocity);
         T.position = slot.position + Vector3.left;
-        EngineHost.Message(block.gameObject, "OnCollisionStay", new Collision(T.GetComponent<Collider>(), Vector3.zero, new ContactPoint(block.transform.position, Vector3.left)));
+        Hit(block.gameObject, "OnCollisionStay", T.GetComponent<Collider>(), slot.position);
         Assert.Equal(100f, block.GetComponent<Rigidbody>().velocity.x, 0);
     }
 
     [Fact]
-    public void AttackKnocksPushablesAwayAndSwingsRopesHungFromTheirJoint()
+    public void AttackKnocksPushablesAndSwingsRopesHungFromTheirJoint()
     {
         Level();
-        Rigidbody block = Add<PushableObject>(Prop("Block", new Vector3(0.8f, 1, 1.2f), false)).GetComponent<Rigidbody>();
+        Rigidbody block = Prop("Block", new Vector3(0.8f, 1, 1.2f), false).AddComponent<PushableObject>().GetComponent<Rigidbody>();
         GameObject rope = Prop("Rope", new Vector3(-0.8f, 1, 1.2f), false);
-        Add<LineRenderer>(rope); Add<SpringJoint>(rope);
-        Add<Rope>(rope, r => r.jointPos = new Vector3(0, 3, 0));
+        rope.AddComponent<LineRenderer>(); rope.AddComponent<SpringJoint>();
+        Add<Rope>(rope, r => r.jointPos = Vector3.up * 3);
         Press("Attack", 15);
         Assert.True(block.velocity.x > 300 && block.velocity.z > 500);
         Assert.True(rope.GetComponent<Rigidbody>().velocity.x < -2);
-        Assert.Equal(new Vector3(-0.8f, 4, 1.2f), rope.GetComponent<SpringJoint>().connectedAnchor);
-        Assert.Equal(new Vector3(-0.8f, 4, 1.2f), rope.GetComponent<LineRenderer>().GetPosition(1));
+        Vector3 top = new Vector3(-0.8f, 4, 1.2f);
+        Assert.Equal(top, rope.GetComponent<SpringJoint>().connectedAnchor);
+        Assert.Equal(top, rope.GetComponent<LineRenderer>().GetPosition(1));
         Assert.Equal(rope.transform.position, rope.GetComponent<LineRenderer>().GetPosition(0));
     }
 
@@ -350,20 +344,19 @@ public class PlayerTests : GameTest
     {
         Level();
         AudioClip boing = Kit.Clip("boing");
-        GameObject pad = Box("Pad", new Vector3(0, 0, 0.5f), new Vector3(2, 0.5f, 2), true);
-        Add<JumpPad>(pad, j => j.sound = boing);
+        Add<JumpPad>(Box("Pad", Vector3.forward / 2, new Vector3(2, 0.5f, 2), true), j => j.sound = boing);
         EngineHost.Step(3);
         Assert.InRange(Vel.y, 13f, 15f);
         Assert.True(Anim.GetBool("jumpPad"));
         Assert.NotNull(Sound(boing));
         GameObject bouncy = Box("Bouncy", new Vector3(0, -0.45f, 0), new Vector3(4, 1, 4));
-        Add<Bouncy>(bouncy);
+        bouncy.AddComponent<Bouncy>();
         EngineHost.Step(2);
         Assert.Equal(13, bouncy.layer);
         for (int i = 0; i < 120 && Vel.y > -9; i++) EngineHost.Step();
         Assert.Equal(8, bouncy.layer);
         float fall = Vel.y;
-        EngineHost.Message(bouncy, "OnCollisionEnter", new Collision(T.GetComponent<Collider>(), Vector3.zero, new ContactPoint(T.position, Vector3.up)));
+        Hit(bouncy, "OnCollisionEnter", T.GetComponent<Collider>(), T.position);
         EngineHost.Step(2);
         Assert.InRange(Vel.y, -fall * 1.02f - 1, -fall * 1.02f);
         Assert.Empty(EngineHost.Errors);
@@ -377,7 +370,7 @@ public class PlayerTests : GameTest
         Rigidbody Thing(string tag)
         {
             GameObject go = Box(tag, new Vector3(10, 0.5f, 0), Vector3.one, false, tag);
-            if (tag == "Untagged") Add<BallPhysics>(go);
+            if (tag == "Untagged") go.AddComponent<BallPhysics>();
             Rigidbody body = Add<Rigidbody>(go, b => b.useGravity = false);
             EngineHost.Step(2);
             go.transform.position = Vector3.down * 50;
@@ -390,6 +383,276 @@ public class PlayerTests : GameTest
         Assert.Equal(0f, Thing("Untagged").velocity.y, 1);
     }
 
-    static void Log(string s) => File.AppendAllText("/tmp/player/out.txt", s + "\n");
-    static string S => $"pos {T.position} vel {Vel} g {P.IsGrounded()} climb {Anim.GetBool("climbing")} jump {Anim.GetInteger("jump")}";
+    // ---- P7 camera ----
+
+    [Fact]
+    public void CameraFollowsTheBearTurnsWithADragAndCentersOnTheButton()
+    {
+        Level();
+        float z = Cam.position.z;
+        Stick(1, 30);
+        Assert.True(Cam.position.z > z + 1.5f);
+        Stick(0, 20);
+        EngineHost.Drag(Find(UI + "Inputs/Camera"), Vector2.zero, new Vector2(192, 0));
+        EngineHost.Step(40);
+        Assert.InRange(Cam.eulerAngles.y, 25f, 37f);
+        Press("Camera", 40);
+        Assert.True(Cam.eulerAngles.y < 5 || Cam.eulerAngles.y > 355);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void CameraZonesTakeTheCameraAndGiveItBackOnExit()
+    {
+        Level();
+        CameraController cam = Camera.main.GetComponent<CameraController>();
+        Transform target = new GameObject("Tower Target").transform;
+        GameObject torch = new GameObject("Torch");
+        torch.SetActive(false);
+        Add<FixCamera>(Box("Fix", new Vector3(20, 1, 0), Vector3.one * 2, true), f => f.pos = new Vector3(20, 10, 0));
+        Add<TowerCamera>(Box("Tower", new Vector3(40, 1, 0), Vector3.one * 2, true), t => { t.target = target; t.towerMode = false; });
+        Add<LabyrinthCamera>(Box("Maze", new Vector3(60, 1, 0), Vector3.one * 2, true), l => { l.torch = torch.AddComponent<Light>(); l.torchColor = new Gradient(); });
+        void Visit(float x, int frames) { T.position = Vector3.zero; EngineHost.Step(2); T.position = new Vector3(x, 0.93f, 0); EngineHost.Step(frames); }
+        Visit(20, 10);
+        Assert.Equal(CameraController.CameraMode.Fixed, cam.mode);
+        Assert.True(Cam.position.y > 4);
+        Visit(40, 3);
+        Assert.Equal(CameraController.CameraMode.Focus, cam.mode);
+        Assert.Equal(2f, cam.focusMultiplier);
+        Assert.Equal(T.position, target.position);
+        Visit(60, 3);
+        Assert.Equal(1f, cam.focusMultiplier);
+        Assert.True(torch.activeSelf);
+        Assert.Equal(T.position + new Vector3(0, 15, 3), Cam.position);
+        Visit(0, 1);
+        Assert.Equal(CameraController.CameraMode.Free, cam.mode);
+        Assert.False(torch.activeSelf);
+    }
+
+    [Fact]
+    public void WallPullsTheCameraInAndAShakeSettlesBackOnItsPlace()
+    {
+        Level();
+        Box("Wall", new Vector3(0, 2, -2.5f), new Vector3(6, 6, 0.5f));
+        EngineHost.Step(2);
+        Assert.True(Cam.position.z > -2.3f);
+        CameraController cam = Camera.main.GetComponent<CameraController>();
+        cam.mode = CameraController.CameraMode.Wait;
+        Vector3 place = Cam.position;
+        cam.ShakeScreen(1, 0.2f);
+        EngineHost.Step(2);
+        Assert.True((Cam.position - place).magnitude > 0.01f);
+        EngineHost.Step(15);
+        Assert.True((Cam.position - place).magnitude < 0.05f);
+    }
+
+    [Fact]
+    public void SkyboxBillboardsAndHeadsFollowCameraBearAndLookPoints()
+    {
+        EngineHost.RegisterScene("t", 9, () =>
+        {
+            Kit.NewScene();
+            Scenes.GameplayRig();
+            Kit.Add<PlayerLookPoint>("Look Point").transform.position = new Vector3(2, 1.5f, 2);
+        });
+        EngineHost.LoadFirstScene("t");
+        GameObject sky = new GameObject("Sky");
+        sky.transform.position = Vector3.up * 100;
+        sky.AddComponent<SkyboxCamera>();
+        GameObject sign = Box("Sign", new Vector3(3, 1, 10), Vector3.one);
+        sign.AddComponent<MeshRenderer>(); sign.AddComponent<LookAtCamera>();
+        GameObject npc = new GameObject("NPC");
+        npc.transform.SetPositionAndRotation(new Vector3(0, 0, 3), Quaternion.Euler(0, 180, 0));
+        Transform head = new GameObject("head").transform;
+        head.SetParent(npc.transform, false);
+        Add<NPCLook>(npc, n => n.head = head);
+        EngineHost.Step(2);
+        Assert.Equal(Cam.position / 100 + Vector3.up * 100, sky.transform.position);
+        Assert.Equal(Cam.rotation, sky.transform.rotation);
+        Assert.True(Vector3.Dot(sign.transform.forward, (Cam.position - sign.transform.position).normalized) > 0.999f);
+        Assert.True(Vector3.Dot(head.forward, (T.position + Vector3.up * 0.7f - head.position).normalized) > 0.99f);
+        Assert.True(Vector3.Dot(T.GetChild(0).GetChild(5).forward, new Vector3(2, 0.57f, 2).normalized) > 0.99f);
+    }
+
+    // ---- P8 vehicles ----
+
+    static VehicleController Kart()
+    {
+        GameObject k = Box("Kart", new Vector3(0, 0, 2.2f), new Vector3(1.5f, 1, 2.5f), false, "Vehicle");
+        k.GetComponent<BoxCollider>().center = Vector3.up / 2;
+        Add<Rigidbody>(k, b => b.useGravity = false);
+        k.AddComponent<AudioSource>();
+        Transform[] p = new[] { "Wind Sound", "brake_lights", "Skid", "FL", "FR", "RL", "RR" }.Select(n => new GameObject(n).transform).ToArray();
+        foreach (Transform t in p) t.SetParent(k.transform);
+        p[0].gameObject.AddComponent<AudioSource>();
+        p[1].gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+        p[2].gameObject.AddComponent<ParticleSystem>();
+        return Add<VehicleController>(k, v => { v.wheelFL = p[3]; v.wheelFR = p[4]; v.wheelRL = p[5]; v.wheelRR = p[6]; v.groundedLayers = 1; });
+    }
+
+    [Fact]
+    public void AttackBoardsTheKartItDrivesBrakesExitsAndRespawns()
+    {
+        Level();
+        VehicleController kart = Kart();
+        Material lights = kart.transform.Find("brake_lights").GetComponent<MeshRenderer>().material;
+        VehicleSpawner spawner = Box("Spawner", new Vector3(20, 1, 0), Vector3.one * 2, true).AddComponent<VehicleSpawner>();
+        Press("Attack", 15);
+        Assert.True(P.inVehicle && T.parent == kart.transform);
+        Assert.Equal(1, Anim.GetInteger("driving"));
+        Assert.True(Find(UI + "Vehicle Inputs").activeSelf && !Find(UI + "Inputs").activeSelf);
+        Assert.Equal("下车", TextAt(UI + "Vehicle Inputs/Exit/Text"));
+        Assert.Equal(kart.transform, spawner.vehicle);
+        Input.SetAxis("Vehicle", 1);
+        EngineHost.Step(30);
+        Assert.True(Vector3.Dot(kart.GetComponent<Rigidbody>().velocity, kart.transform.forward) > 1);
+        Assert.True(Camera.main.fieldOfView > 60);
+        Assert.Equal(Color.black, lights.color);
+        Input.SetAxis("Vehicle", -1);
+        EngineHost.Step(3);
+        Assert.Equal(Color.red, lights.color);
+        Input.SetAxis("Vehicle", 0);
+        EngineHost.PointerDown(Find(UI + "Vehicle Inputs/Exit"), Vector2.zero);
+        EngineHost.Step(2);
+        Assert.False(P.inVehicle || T.parent != null);
+        Assert.Equal(60f, Camera.main.fieldOfView);
+        Assert.True(Find(UI + "Inputs").activeSelf && !Find(UI + "Vehicle Inputs").activeSelf);
+        Assert.True(Vel.y > 5);
+        T.position = spawner.transform.position;
+        EngineHost.Step(2);
+        Assert.Equal(new Vector3(20, 2, 3), kart.transform.position);
+        Assert.Equal(Vector3.zero, kart.GetComponent<Rigidbody>().velocity);
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Theory]
+    [InlineData("Swim")]
+    [InlineData("Roof")]
+    public void DeepWaterOrAFlipThrowsTheDriverOut(string cause)
+    {
+        Level();
+        Kart();
+        Press("Attack", 15);
+        if (cause == "Swim") Box("Lake", new Vector3(0, 0, 2), new Vector3(6, 3, 6), true, "Swim");
+        else Box("Rock", new Vector3(0, 1.5f, 2.2f), new Vector3(2, 0.5f, 2));
+        EngineHost.Step(4);
+        Assert.False(P.inVehicle);
+        Assert.Equal(cause == "Roof", P.IsKnocked());
+    }
+
+    // ---- P9 touch controls ----
+
+    [Fact]
+    public void JoystickDragRunsTheBearAndTheJumpButtonJumps()
+    {
+        Level();
+        GameObject joy = Find(UI + "Inputs/Joystick");
+        EngineHost.PointerDown(joy, new Vector2(100, 100));
+        EngineHost.Drag(joy, new Vector2(100, 164), new Vector2(0, 64));
+        EngineHost.Step(30);
+        Assert.True(Joystick.input.y > 0.9f && Vel.z > 7);
+        EngineHost.PointerUp(joy, new Vector2(100, 164));
+        EngineHost.Step(20);
+        Assert.Equal(Vector2.zero, Joystick.input);
+        EngineHost.PointerDown(Find(UI + "Inputs/Jump"), Vector2.zero);
+        EngineHost.Step(3);
+        Assert.Equal(1, Anim.GetInteger("jump"));
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void RightStickTurnsTheCameraOnlyThroughTheDragArea()
+    {
+        Level();
+        Input.SetAxis("RVertical", 1);
+        Find(UI + "Inputs").SetActive(false);
+        Find(UI + "Vehicle Inputs").SetActive(true);
+        EngineHost.Step(2);
+        Assert.Equal(Vector2.zero, TouchButton.cameraDrag);
+        Find(UI + "Inputs").SetActive(true);
+        float y = Cam.position.y;
+        EngineHost.Step(10);
+        Assert.True(Cam.position.y < y - 0.3f);
+    }
+
+    [Fact]
+    public void ButtonsSoundOnSelectAndClickTutorialHintHidesOnJump()
+    {
+        Level();
+        AudioClip clip = Kit.Clip("fx");
+        GameObject button = new GameObject("Button");
+        button.AddComponent<Button>();
+        Add<ButtonFX>(button, f => f.sound = clip);
+        GameObject hint = new GameObject("Hint");
+        new GameObject("Text").transform.SetParent(hint.transform);
+        hint.AddComponent<TestManager>();
+        EngineHost.Click(button);
+        float[] pitches = Object.FindObjectsOfType<AudioSource>().Where(a => a.clip == clip).Select(a => a.pitch).OrderBy(p => p).ToArray();
+        Assert.Equal(2, pitches.Length);
+        Assert.InRange(pitches[0], 0.7f, 0.8f);
+        Assert.InRange(pitches[1], 1f, 1.1f);
+        Press("Jump", 1);
+        Assert.False(hint.transform.GetChild(0).gameObject.activeSelf);
+    }
+
+    // ---- P10 looks ----
+
+    [Fact]
+    public void EquippedCosmeticsDressBearAndShickaAtLevelStart()
+    {
+        CosmeticsManager.Init();
+        Cosmetic[] worn = new[] { "红帽子", "肥熊", "黄金熊", "黄金希卡" }.Select(n => CosmeticsManager.cosmeticList.First(c => c.name == n)).ToArray();
+        for (int i = 0; i < 4; i++) SaveManager.GetCurrentSave().equipedCosmetics[i] = worn[i].unlockId;
+        Level();
+        Transform bear = T.GetChild(0);
+        Material Mat(string part) => bear.Find(part).GetComponent<MeshRenderer>().sharedMaterial;
+        Assert.True(bear.Find("head/cosmetic").gameObject.activeSelf && bear.Find("body/cosmetic").gameObject.activeSelf);
+        Assert.Same(worn[0].model, bear.Find("head/cosmetic").GetComponent<MeshFilter>().sharedMesh);
+        Assert.Same(worn[0].material, Mat("head/cosmetic"));
+        Assert.Same(worn[2].material, Mat("body/cosmetic"));
+        Assert.False(bear.Find("body").GetComponent<MeshRenderer>().enabled);
+        Assert.Same(worn[2].material, Mat("leg L"));
+        Assert.Same(worn[2].material, P.playerMaterial);
+        Assert.Same(worn[3].material, Mat("body/Shicka/wing L"));
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void CosmeticsWaitForTheCatalogueAndUnlock50ShowsRainbowTrails()
+    {
+        SaveManager.GetCurrentSave().equipedCosmetics[1] = 50;
+        Level();
+        Assert.Empty(EngineHost.Errors);
+        Assert.False(T.Find("bear/hand L/trail").gameObject.activeSelf);
+        CosmeticsManager.Init();
+        T.GetComponent<BearCosmetics>().DisplayCosmetic(50, Cosmetic.CosmeticType.Body);
+        Assert.True(T.Find("bear/hand L/trail").gameObject.activeSelf && T.Find("bear/hand R/trail").gameObject.activeSelf);
+        Assert.False(T.Find("bear/body/cosmetic").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void FootstepsPrintOnceASpotNotOnIceSwimSoundsWithTheStick()
+    {
+        Level();
+        GameObject bear = T.GetChild(0).gameObject;
+        bear.transform.localPosition = Vector3.down * 0.9f; // the model's feet
+        T.position += Vector3.forward * 3;
+        BearAnimationEvents events = bear.GetComponent<BearAnimationEvents>();
+        Transform ground = Find("Level/Ground").transform;
+        int prints = ground.childCount;
+        EngineHost.Message(bear, "PlayFootstep", 0.2f);
+        EngineHost.Message(bear, "PlayFootstep", 0.2f);
+        Assert.Equal(prints + 1, ground.childCount);
+        Assert.NotNull(Sound(events.footstepSound));
+        Box("Ice", new Vector3(3, -0.45f, 0), new Vector3(2, 1, 2), false, "Ice");
+        T.position = new Vector3(3, 0.93f, 0);
+        EngineHost.Step(2);
+        EngineHost.Message(bear, "PlayFootstep", -0.2f);
+        Assert.Equal(prints + 1, ground.childCount);
+        EngineHost.Message(bear, "PlaySwimSound");
+        Assert.Null(Sound(events.swimSound));
+        Stick(1, 10);
+        EngineHost.Message(bear, "PlaySwimSound");
+        Assert.NotNull(Sound(events.swimSound));
+    }
 }

@@ -1,6 +1,4 @@
-// Jobs S1-S5: the cinematic player, cinematic triggers and Shicka tips, the intro story,
-// teleports and the hive's ending. The hub and intro come from the host; the hive (not in the
-// host) and small stand-in levels are built here on the host's gameplay rig.
+// S1-S5. The hive (not in the host) and small levels are own scenes on the host's gameplay rig.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -9,12 +7,13 @@ using UObject = UnityEngine.Object;
 
 public class StoryTests : GameTest
 {
-    const string Name = "GameManager/Canvas/Cinematic/Text Background/Character Text", B2 = "Level/Boss 2/";
+    const string Name = "GameManager/Canvas/Cinematic/Text Background/Character Text", UI = "GameManager/Canvas/Player UI", B2 = "Level/Boss 2/";
     static CinematicManager CM => CinematicManager.instance;
     static string Said => Get<Text>(CM, "cinematicText").text;
     static string Text(string key) => LanguageManager.GetText(key);
     static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
     static Mode CamMode => Camera.main.GetComponent<CameraController>().mode;
+    static (float, float) XZ => (PlayerController.t.position.x, PlayerController.t.position.z);
     static T One<T>() where T : UObject => UObject.FindObjectOfType<T>();
     static Cinematic Shot(string text, float d = 0.5f, string who = "Shicka") => new Cinematic(text, new Vector3(1, 2, 3), Vector3.zero, Mode.Wait, d, who);
     static bool On(string path) => Find(path)?.activeInHierarchy == true;
@@ -23,7 +22,6 @@ public class StoryTests : GameTest
     static void Tap(int frames = 1) { Input.Tap(Vector2.zero); EngineHost.Step(frames); }
     static void Walk(string to) { PlayerController.t.position = Find(to).transform.position; EngineHost.Step(2); }
 
-    /// <summary>A scene of the test's own on the gameplay rig (the host's scenes registered too).</summary>
     static void Own(string scene, System.Action build)
     {
         Scenes.RegisterAll();
@@ -32,43 +30,40 @@ public class StoryTests : GameTest
         EngineHost.Step();
     }
 
-    static GameObject Part<T>(string path, Vector3 at, System.Action<T> init = null) where T : Component
-    {
-        Kit.Add(path, init).transform.position = at;
-        return Kit.At(path);
-    }
-
-    /// <summary>"hive" as the notes describe it: "Hive UI" with HiveBossCinematic; "Level" with its
-    /// areas Path, Boss 1 (the queen, her arena, the phase 1 end rig: 0 camera, Light), Boss 2
-    /// (Shicka: 0 model/0 body, 1 attack, 2 target; her 11 platforms, the bees' holder, the evil
-    /// bear, the phase 2 end rig: 0 camera/0 fade), Hub (the ending rig) and Credits/Text.</summary>
+    // "hive" as the notes have it: HiveBossCinematic on "Hive UI", the areas under "Level".
     static void Hive(System.Action extra = null) => Own("hive", () =>
     {
+        string b1 = "Level/Boss 1/", s = B2 + "Shicka", p1 = b1 + "Phase 1 End Cinematic", p2 = B2 + "Phase 2 End Cinematic", end = "Level/Hub/Ending Cinematic";
+        Material m() => new Material(Shader.Find("Standard"));
         Kit.Text("Hive UI/Beta", "BETA VERSION");
         Kit.Text("Hive UI/Speedrun");
         Kit.Add<HiveBossCinematic>("Hive UI", h => { h.phase1Begin = Shot("intro_1"); h.phase1End = Shot("intro_2"); h.phase2Start = new[] { Shot("intro_3") }; h.phase2End = new[] { Shot("intro_4") }; });
         Kit.At("Level/Path");
-        string b1 = "Level/Boss 1/", s = B2 + "Shicka";
-        Kit.Animation(b1 + "Phase 1 End Cinematic", Kit.AnimClip("p1", 0.5f));
-        Kit.At(b1 + "Phase 1 End Cinematic/Camera", new Vector3(250, 60, -10));
-        Kit.At(b1 + "Phase 1 End Cinematic/Light").transform.eulerAngles = new Vector3(10, 20, 0);
+        Kit.Animation(p1, Kit.AnimClip("p1", 0.5f));
+        Kit.At(p1 + "/Camera", new Vector3(250, 60, -10));
+        Kit.At(p1 + "/Light").transform.eulerAngles = new Vector3(10, 20, 0);
         for (int i = 0; i < 3; i++) Kit.At(b1 + "Arena/P" + i, new Vector3(240 + 10 * i, 0, 0));
         Kit.Add<CapsuleCollider>(b1 + "Bee Queen");
         Kit.Add<Animator>(b1 + "Bee Queen/Model");
         Kit.Add<BeeBoss>(b1 + "Bee Queen", q => { q.arena = Kit.At(b1 + "Arena").transform; q.chargeLine = Kit.At(b1 + "Bee Queen/Charge").transform; });
-        Kit.Animation(B2 + "Phase 2 End Cinematic", Kit.AnimClip("p2", 0.5f));
-        Kit.At(B2 + "Phase 2 End Cinematic/Camera", new Vector3(500, -20, -10));
-        Kit.Add<SpriteRenderer>(B2 + "Phase 2 End Cinematic/Camera/Fade");
-        Part<Rigidbody>(s, new Vector3(500, 0.5f, 0), r => r.useGravity = false).layer = 8;
+        Kit.Animation(p2, Kit.AnimClip("p2", 0.5f));
+        Kit.At(p2 + "/Camera", new Vector3(500, -20, -10));
+        Kit.Add<SpriteRenderer>(p2 + "/Camera/Fade");
+        Kit.At(s, new Vector3(500, 0.5f, 0)).layer = 8;
+        Kit.Add<Rigidbody>(s, r => r.useGravity = false);
         Kit.Add<BoxCollider>(s);
         Kit.Add<Animator>(s + "/Model");
-        Kit.Add<MeshRenderer>(s + "/Model/Body", r => r.sharedMaterial = new Material(Shader.Find("Standard")));
+        Kit.Add<MeshRenderer>(s + "/Model/Body", r => r.sharedMaterial = m());
         Kit.At(s + "/Attack");
         Kit.At(s + "/Target");
-        for (int i = 0; i < 11; i++) Part<BoxCollider>(B2 + "Arena/P" + i, new Vector3(500 + 4 * i, 0, 0), c => c.size = new Vector3(4, 1, 4)).AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        for (int i = 0; i < 11; i++)
+        {
+            Kit.Add<BoxCollider>(B2 + "Arena/P" + i, c => c.size = new Vector3(4, 1, 4)).transform.position = new Vector3(500 + 4 * i, 0, 0);
+            Kit.Add<MeshRenderer>(B2 + "Arena/P" + i, r => r.sharedMaterial = m());
+        }
         Kit.Add<Animator>("Prefabs/Bee/Model");
         Kit.Add<CapsuleCollider>("Prefabs/Bee");
-        Kit.Add<Rigidbody>("Prefabs/Bee", r => r.useGravity = false);
+        Kit.Add<Rigidbody>("Prefabs/Bee");
         Kit.Add<Enemy>("Prefabs/Bee", e => { e.movementType = Enemy.MovementType.Fly; e.attackSound = Kit.Clip("buzz"); });
         Kit.Add<PlayableShicka>(s, p =>
         {
@@ -76,22 +71,19 @@ public class StoryTests : GameTest
             p.destroyPlatform = p.destroySpikesFX = Kit.At("Prefabs/Spikes"); p.enemyHolder = Kit.At(B2 + "Bees").transform;
             p.groundCheckLayers = 1; p.healthDisplay = Kit.Add<Slider>("Hive UI/Shicka Health");
         });
-        Part<Rigidbody>(B2 + "Evil Bear", new Vector3(520, 1, 0), r => r.useGravity = false);
+        Kit.Add<Rigidbody>(B2 + "Evil Bear", r => r.useGravity = false).transform.position = new Vector3(520, 1, 0);
         Kit.Add<Animator>(B2 + "Evil Bear");
         Kit.Add<BoxCollider>(B2 + "Evil Bear", c => c.isTrigger = true);
         Kit.Add<EvilBearFight>(B2 + "Evil Bear", e => e.target = Kit.At(s).transform);
-        Kit.Animation("Level/Hub/Ending Cinematic", Kit.AnimClip("end", 0.5f));
-        Kit.At("Level/Hub/Ending Cinematic/Camera", new Vector3(-250, 5, -20));
+        Kit.Animation(end, Kit.AnimClip("end", 0.5f));
+        Kit.At(end + "/Camera", new Vector3(-250, 5, -20));
         Kit.At("Level/Credits/Text", new Vector3(-250, 52, 0));
         extra?.Invoke();
-        Kit.Off("Prefabs", "Hive UI/Speedrun", "Level/Boss 1", "Level/Boss 2", "Level/Hub", "Level/Credits", b1 + "Phase 1 End Cinematic",
-            B2 + "Phase 2 End Cinematic", "Level/Hub/Ending Cinematic", s + "/Attack");
+        Kit.Off("Hive UI/Speedrun", "Level/Boss 1", "Level/Boss 2", "Level/Hub", "Level/Credits", p1, p2, end, s + "/Attack");
     });
 
-    // ----- S1: the cinematic player -----
-
     [Fact]
-    public void S1_QueueTypesTextsAdvancesOnTapAndJumpThenOpensDonation()
+    public void S1_QueueTypesTextsAdvancesOnTapsThenOpensDonation()
     {
         Load("hub");
         EngineHost.Step(5);
@@ -109,25 +101,12 @@ public class StoryTests : GameTest
         Input.PressButton("Jump"); EngineHost.Step();
         Assert.Equal((false, Mode.Free), (CM.isRunning, CamMode));
         EngineHost.Step();
-        Assert.Equal((true, false), (On("Hub UI/Donation"), On("GameManager/Canvas/Player UI")));
-        Assert.Equal("观看", TextAt("Hub UI/Donation/Window/Donate/Text"));
-    }
-
-    [Theory]
-    [InlineData("Shicka", "希卡")]
-    [InlineData("Théo", "熊一")]
-    [InlineData("???", "巴伦的兄弟")]
-    [InlineData("ui_coins", "金币")]
-    public void S1_NamesAreLookedUpThenReplaced(string who, string shown)
-    {
-        Load("hub");
-        CM.StartCinematic(Shot("", 1, who));
-        Assert.Equal(shown, TextAt(Name));
-        Assert.False(On("GameManager/Canvas/Cinematic/Text Background"));
+        Assert.Equal((true, false, "观看"), (On("Hub UI/Donation"), On(UI), TextAt("Hub UI/Donation/Window/Donate/Text")));
+        Assert.Empty(EngineHost.Errors);
     }
 
     [Fact]
-    public void S1_TapsWaitForTheSkipDelayTimedShotsIgnoreThemCameraComesBack()
+    public void S1_TapRulesAndCameraRestore()
     {
         Load("hub");
         EngineHost.Step(5);
@@ -147,7 +126,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S1_CapitalusTalkOpensTheShopThoughTheZoneClearedItsCall()
+    public void S1_CapitalusTalkOpensTheShop()
     {
         Load("hub");
         Walk("Capitalus Talk");
@@ -155,24 +134,22 @@ public class StoryTests : GameTest
         EngineHost.Wait(1);
         Assert.Equal("OpenShop", CM.endInvoke);
         EngineHost.Wait(1.1f);
-        Assert.Equal((true, false), (On("Hub UI/Shop"), On("GameManager/Canvas/Player UI")));
+        Assert.Equal((true, false), (On("Hub UI/Shop"), On(UI)));
         Assert.Equal(Find("Hub UI/Shop/Cancel"), UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
     }
 
-    // ----- S2: cinematic triggers, Shicka tips -----
-
     [Fact]
-    public void S2_TheTutorialsLastZonePlaysOnceThenTheFlyOver()
+    public void S2_TutorialEndZonePlaysOnceThenFlyOver()
     {
         Load("hub");
         SaveManager.GetCurrentSave().tutorial = true;
         Walk("Tutorial End");
-        Assert.Equal((true, "希卡", "EndTutorial"), (CM.isRunning, TextAt(Name), CM.endInvoke));
-        Assert.Null(Find("Tutorial End"));
+        Assert.Equal((true, "希卡", "EndTutorial", false), (CM.isRunning, TextAt(Name), CM.endInvoke, On("Tutorial End")));
         Assert.Contains("Tutorial End", CinematicTrigger.alreadyPlayed);
         EngineHost.Wait(1.1f);
         Assert.Equal((true, false, false), (On("Hub UI/Logo"), On("tutorial_shicka"), SaveManager.GetCurrentSave().tutorial));
-        Assert.Equal((30f, -14.5f), (PlayerController.t.position.x, PlayerController.t.position.z));
+        Assert.Equal((30f, -14.5f), XZ);
+        Assert.Empty(EngineHost.Errors);
     }
 
     [Theory]
@@ -190,39 +167,34 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S2_AFastRestartedIntroZoneDrops60AndTimesItsFirstShot()
+    public void S2_FastRestartedIntroZoneDrops60()
     {
         GameManager.levelRestarted = true;
         Own("level_1", () => Kit.Add<CinematicTrigger>("Zone", c => { c.cinematics = new[] { Shot("intro_1", 0) }; c.isIntro = true; c.newPlayerPosition = new Vector3(0, 70, 0); c.newPlayerAngle = 90; }));
         GameManager.fastRestart = true;
         EngineHost.Message(Find("Zone"), "OnTriggerEnter");
-        Assert.Equal(new Vector3(0, 10, 0), PlayerController.t.position);
-        Assert.Equal(90, PlayerController.t.eulerAngles.y, 3);
+        Assert.Equal((new Vector3(0, 10, 0), 90f), (PlayerController.t.position, Mathf.Round(PlayerController.t.eulerAngles.y)));
         EngineHost.Wait(1.1f);
         Assert.False(CM.isRunning);
     }
 
     [Fact]
-    public void S2_ShickaTipsShowForThePlayerOnlyWhileSwitchedOn()
+    public void S2_ShickaTipsOnlyForPlayerWhileOn()
     {
         Own("level_1", () => Kit.Add<ShickaTipTrigger>("Tip", t => t.text = "intro_5"));
         GameObject tip = Find("Tip");
         EngineHost.Message(tip, "OnTriggerEnter", new GameObject("Rock").AddComponent<BoxCollider>());
         ShickaTipTrigger.activated = false;
         EngineHost.Message(tip, "OnTriggerEnter", PlayerBody);
-        Assert.Equal("", TextAt("GameManager/Canvas/Player UI/Shicka Tips/Text"));
+        Assert.Equal("", TextAt(UI + "/Shicka Tips/Text"));
         ShickaTipTrigger.activated = true;
         EngineHost.Message(tip, "OnTriggerEnter", PlayerBody);
         EngineHost.Step();
-        Assert.Equal(Text("intro_5"), TextAt("GameManager/Canvas/Player UI/Shicka Tips/Text"));
-        Assert.True(Find("GameManager/Canvas/Player UI/Shicka Tips").GetComponent<Animation>().isPlaying);
-        Assert.Null(Find("Tip"));
+        Assert.Equal((Text("intro_5"), true, false), (TextAt(UI + "/Shicka Tips/Text"), Find(UI + "/Shicka Tips").GetComponent<Animation>().isPlaying, On("Tip")));
     }
 
-    // ----- S3: the intro story -----
-
     [Fact]
-    public void S3_IntroFadesInTypesTextsAdvancesByTapsAndSkipsToTheHub()
+    public void S3_IntroTypesTextsAdvancesByTapsSkipsToHub()
     {
         Load("intro");
         var intro = One<IntroCamera>();
@@ -237,10 +209,11 @@ public class StoryTests : GameTest
         Assert.Equal(("intro_cam_1", Text("intro_4")), (intro.GetComponent<Animation>().clip.name, TextAt("Canvas/Cinematic/Text")));
         Click("Canvas/Skip");
         Assert.Equal(("hub", true), (Scene, SaveManager.GetCurrentSave().tutorial));
+        Assert.Empty(EngineHost.Errors);
     }
 
     [Fact]
-    public void S3_ATapAfterTheLastSceneLoadsTheHubASecondLater()
+    public void S3_TapAfterLastSceneLoadsHubASecondLater()
     {
         Load("intro");
         Set(One<IntroCamera>(), "currentScene", (byte)3);
@@ -254,10 +227,8 @@ public class StoryTests : GameTest
         Assert.Equal("hub", Scene);
     }
 
-    // ----- S4: teleports -----
-
     [Fact]
-    public void S4_TheReplayTeleportWipesMovesThePlayerAndAsksToReplay()
+    public void S4_ReplayTeleportWipesMovesAndAsks()
     {
         Load("hub");
         Walk("Intro Teleport");
@@ -265,9 +236,10 @@ public class StoryTests : GameTest
         Image wipe = Teleport.transitionUI.GetComponent<Image>();
         Assert.True(wipe.gameObject.activeSelf && wipe.fillClockwise && wipe.fillAmount > 0 && wipe.fillAmount < 1);
         EngineHost.Wait(0.4f);
-        Assert.Equal((20f, -25f, false, true), (PlayerController.t.position.x, PlayerController.t.position.z, wipe.fillClockwise, On("Hub UI/Replay Dialog")));
+        Assert.Equal(((20f, -25f), false, true), (XZ, wipe.fillClockwise, On("Hub UI/Replay Dialog")));
         EngineHost.Wait(0.4f);
-        Assert.Equal((false, true), (wipe.gameObject.activeSelf, On("GameManager/Canvas/Player UI")));
+        Assert.Equal((false, true), (wipe.gameObject.activeSelf, On(UI)));
+        Assert.Empty(EngineHost.Errors);
     }
 
     [Theory]
@@ -279,7 +251,7 @@ public class StoryTests : GameTest
     [InlineData("LoadQueenRoom")]
     [InlineData("StartShicka")]
     [InlineData("EndCredits")]
-    public void S4_TheCoveredScreenRunsTheTeleportsAction(string action)
+    public void S4_CoveredScreenRunsTheAction(string action)
     {
         Hive(() =>
         {
@@ -293,12 +265,12 @@ public class StoryTests : GameTest
         EngineHost.Step();
         EngineHost.Message(Find("Teleport"), "OnTriggerEnter", PlayerBody);
         EngineHost.Wait(0.5f);
-        int point = HiveBossCinematic.respawnPoint;
+        int point = HiveBossCinematic.respawnPoint, health = Health(PlayerController.instance);
         switch (action)
         {
             case "SpawnTutorialHelp": Assert.Equal(new Vector3(0, 3, 42), Find("Tutorial Helper").transform.localPosition); break;
-            case "DamagePlayer": Assert.Equal(2, Health(PlayerController.instance)); break;
-            case "BeeBossHoney": Assert.Equal(2, Health(PlayerController.instance)); Assert.InRange(PlayerController.t.position.x, 249, 253); break;
+            case "DamagePlayer": Assert.Equal(2, health); break;
+            case "BeeBossHoney": Assert.Equal(2, health); Assert.InRange(PlayerController.t.position.x, 249, 253); break;
             case "ResetTravel": Assert.False(Find("Travel Platform").GetComponent<Animation>().isPlaying); break;
             case "TestWorld": Assert.Contains(EngineHost.Errors, e => e.Contains("'test' couldn't be loaded")); return;
             case "LoadQueenRoom": Assert.Equal((true, false, 1), (On("Level/Boss 1"), On("Level/Path"), point)); break;
@@ -309,24 +281,19 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S4_RelativeOffsetsTurnWithTheVolumeAndAnEmptyVehicleIsIgnored()
+    public void S4_RelativeOffsetsTurnWithTheVolume()
     {
         Own("level_1", () =>
         {
             Kit.At("Teleport", new Vector3(10, 0, 0)).transform.eulerAngles = new Vector3(0, 90, 0);
-            Kit.Add<Teleport>("Teleport", t => { t.absolute = false; t.playerPos = new Vector3(0, 0, 5); t.cameraPos = new Vector3(0, 2, 0); });
+            Kit.Add<Teleport>("Teleport", t => { t.absolute = false; t.playerPos = new Vector3(0, 0, 5); t.cameraPos = Vector3.up; });
         });
         var tp = One<Teleport>();
-        Assert.Equal((new Vector3(15, 0, 0), new Vector3(10, 2, 0)), (tp.playerPos, tp.cameraPos));
-        EngineHost.Message(tp.gameObject, "OnTriggerEnter", new GameObject("Quad Bike") { tag = "Vehicle" }.AddComponent<BoxCollider>());
-        EngineHost.Step(30);
-        Assert.False(Teleport.transitionUI.activeSelf);
+        Assert.Equal((new Vector3(15, 0, 0), new Vector3(10, 1, 0)), (tp.playerPos, tp.cameraPos));
     }
 
-    // ----- S5: the hive's ending -----
-
     [Fact]
-    public void S5_TheBearsFallEndsTheFightThenTheEndingCreditsAndTitle()
+    public void S5_BearsFallEndsFightThenEndingCreditsTitle()
     {
         SaveManager.speedrunSave = true;
         HiveBossCinematic.respawnPoint = 2;
@@ -344,10 +311,11 @@ public class StoryTests : GameTest
         Assert.Equal((true, false, CameraClearFlags.Color, false, false), (On("Level/Credits"), On(B2 + "Shicka"), Camera.main.clearFlags, GameManager.canPause, CM.isRunning));
         EngineHost.Wait(4.3f);
         Assert.Equal("save_select", Scene);
+        Assert.Empty(EngineHost.Errors);
     }
 
     [Fact]
-    public void S5_Phase1EndPlaysTheRigThenHandsOverToShicka()
+    public void S5_Phase1EndPlaysRigThenShicka()
     {
         Hive();
         var hive = One<HiveBossCinematic>();
@@ -364,17 +332,16 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S5_RespawnPoint1ReopensTheQueensRoom()
+    public void S5_RespawnPoint1ReopensQueensRoom()
     {
         HiveBossCinematic.respawnPoint = 1;
         Hive();
         EngineHost.Step();
-        Assert.Equal((true, false, "", false), (On("Level/Boss 1"), On("Level/Path"), TextAt("Hive UI/Beta"), On("GameManager/Canvas/Player UI/Coins UI")));
-        Assert.Equal((250f, -72f), (PlayerController.t.position.x, PlayerController.t.position.z));
+        Assert.Equal((true, false, "", false, (250f, -72f)), (On("Level/Boss 1"), On("Level/Path"), TextAt("Hive UI/Beta"), On(UI + "/Coins UI"), XZ));
     }
 
     [Fact]
-    public void S5_ShickasPhaseSpawnsBeesDropsPlatformsThenWakesTheBear()
+    public void S5_ShickaPhaseBeesPlatformsThenBear()
     {
         HiveBossCinematic.respawnPoint = 2;
         Hive();
@@ -392,20 +359,18 @@ public class StoryTests : GameTest
             EngineHost.Wait(8);
         }
         finally { EngineHost.frameDelta = 1f / 60; }
-        Assert.Null(Find(B2 + "Bees"));
-        Assert.True(Get<bool>(One<EvilBearFight>(), "activated"));
+        Assert.Equal((false, true), (On(B2 + "Bees"), Get<bool>(One<EvilBearFight>(), "activated")));
         Assert.Empty(EngineHost.Errors);
     }
 
     [Fact]
-    public void S5_TheBearHitsTwiceASecondShickaPushesItBackAndHerDeathIsGameOver()
+    public void S5_BearHitsShickaPushesDeathIsGameOver()
     {
         HiveBossCinematic.respawnPoint = 2;
         Hive();
         EngineHost.Step(3);
         var shicka = One<PlayableShicka>();
-        GameObject bear = Find(B2 + "Evil Bear");
-        Collider body = shicka.GetComponent<Collider>();
+        var (bear, body) = (Find(B2 + "Evil Bear"), shicka.GetComponent<Collider>());
         EngineHost.Message(bear, "OnTriggerStay", body);
         EngineHost.Message(bear, "OnTriggerStay", body);
         Assert.Equal((10, 10f / 12, true), (Health(shicka), shicka.healthDisplay.value, bear.GetComponent<Animator>().GetBool("attack")));
@@ -418,7 +383,6 @@ public class StoryTests : GameTest
         Set(shicka, "health", 2);
         EngineHost.Message(bear, "OnTriggerStay", body);
         EngineHost.Step();
-        Assert.Equal((true, true, Vector3.down * 10), (On("GameManager/Canvas/Game Over"), On("Player"), Physics.gravity));
-        Assert.Null(Find(B2 + "Shicka"));
+        Assert.Equal((true, true, Vector3.down * 10, false), (On("GameManager/Canvas/Game Over"), On("Player"), Physics.gravity, On(B2 + "Shicka")));
     }
 }

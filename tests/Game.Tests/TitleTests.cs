@@ -240,15 +240,12 @@ public class TitleTests : GameTest
     const string Pause = "GameManager/Canvas/Player UI/Pause Menu/";
     const string PC = Pause + "Options/Panel/Viewport/Content/";
 
-    /// <summary>The host's level_1, entered as from the title (whose Awake loaded the cosmetics).</summary>
-    static void Level() { CosmeticsManager.Init(); Load("level_1"); }
-
     [Fact]
     public void T7_PauseMenuOptionsComeUpFromTheSavedPrefs()
     {
         foreach (var (key, v) in new[] { ("vehicleControls", 1), ("hideInputs", 1), ("showTimer", 1), ("keyHelp", 0), ("music", 30) })
             PlayerPrefs.SetInt(key, v);
-        Level();
+        Load("level_1");
         Assert.True(GameObject.Find(PC + "Vehicle Controls/Split").GetComponent<Toggle>().isOn);
         Assert.Equal(new Vector2(840, 0), GameObject.Find("GameManager/Canvas/Player UI/Vehicle Inputs/Vertical").GetComponent<RectTransform>().anchoredPosition);
         Assert.Equal(0f, Find("GameManager/Canvas/Player UI/Inputs").GetComponent<CanvasGroup>().alpha);
@@ -262,13 +259,23 @@ public class TitleTests : GameTest
     [Fact]
     public void T7_IntroAppliesTheSavedSettingsSilently()
     {
-        foreach (var (key, v) in new[] { ("shadows", 1), ("framerate", 1), ("showFlowers", 0), ("showBirds", 0), ("music", 50), ("sfx", 20) })
+        foreach (var (key, v) in new[] { ("shadows", 3), ("framerate", 1), ("music", 50), ("sfx", 20) })
             PlayerPrefs.SetInt(key, v);
+        Load("intro");
+        Assert.Equal(LightShadows.Soft, Find("Directional Light").GetComponent<Light>().shadows);
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.Equal((0.5f, 0.2f), (Camera.main.GetComponent<AudioSource>().volume, GameManager.sfxVolume));
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void IntroSilentForm_HidesFlowersAndBirdsByTheirPrefs_AndLeavesTheTreesWhole()
+    {
         GameObject bird = null, flowers = null;
         EngineHost.RegisterScene("intro", 1, () =>
         {
             Kit.NewScene();
-            Kit.Add<Light>("Directional Light", l => l.shadows = LightShadows.Soft);
+            Kit.Add<Light>("Directional Light");
             Kit.Add<Camera>("Main Camera").tag = "MainCamera";
             Kit.Add<AudioSource>("Main Camera");
             (flowers = Kit.At("Flowers")).tag = "Flowers";
@@ -276,14 +283,11 @@ public class TitleTests : GameTest
             Kit.Add<TreesManager>("Trees");
             Kit.Add<MeshFilter>("Trees/Tree/Leaves", f => f.sharedMesh = new Mesh { vertices = new[] { Vector3.up } });
             Kit.Add<MeshRenderer>("Trees/Tree/Leaves");
-            Kit.Add<SettingsManager>("Cinematic");
+            Kit.Add<SettingsManager>("Canvas");
         });
-        EngineHost.LoadFirstScene("intro");
+        EngineHost.LoadFirstScene("intro");       // no prefs yet: shadows 1 (fast trees), flowers and birds 0
         EngineHost.Step();
-        Assert.Equal(LightShadows.None, Find("Directional Light").GetComponent<Light>().shadows);
-        Assert.Equal(30, Application.targetFrameRate);
         Assert.False(flowers.activeSelf || bird.activeSelf);
-        Assert.Equal((0.5f, 0.2f), (Camera.main.GetComponent<AudioSource>().volume, GameManager.sfxVolume));
         Assert.Equal(new[] { Vector3.up }, Find("Trees/Tree/Leaves").GetComponent<MeshFilter>().mesh.vertices);
         Assert.Empty(EngineHost.Errors);
     }
@@ -402,7 +406,7 @@ public class TitleTests : GameTest
     [Fact]
     public void T10_PauseMenuVehicleControlTypeAndHideInputs()
     {
-        Level();
+        Load("level_1");
         Click("GameManager/Canvas/Player UI/Pause");
         Click(Pause + "Main/Container/Options");
         Click(PC + "Vehicle Controls/Gyro");

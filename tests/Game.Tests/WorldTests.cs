@@ -27,7 +27,8 @@ public class WorldTests : GameTest
             Add<Collectible>("Prefabs/Key");
             Add<SphereCollider>("Prefabs/Wave");
             Kit.At("GameManager/Canvas/Player UI/Coins UI");
-            Add<GameManager>("GameManager", g => { g.enabled = false; g.soundPrefab = Prefab("Sound"); g.musics = new[] { Kit.Clip("level"), Kit.Clip("boss") }; g.playerUI = Kit.At("GameManager/Canvas/Player UI"); });
+            Add<GameManager>("GameManager", g => (g.enabled, g.soundPrefab, g.playerUI, g.musics) =
+                (false, Prefab("Sound"), Kit.At("GameManager/Canvas/Player UI"), new[] { Kit.Clip("level"), Kit.Clip("boss") }));
             Kit.Text("GameManager/Canvas/Boss Text/Name");
             Kit.Text("CM/UI/Text");
             Kit.Text("CM/UI/Text Background/Character Text");
