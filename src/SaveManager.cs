@@ -42,13 +42,7 @@ public class Save
 
 	public int GetSavedBearsCount()
 	{
-		int count = 0;
-		for (int i = 0; i < savedBears.Length; i++)
-		{
-			if (savedBears[i])
-				count++;
-		}
-		return count;
+		return CountTrue(savedBears);
 	}
 
 	/// <summary>
@@ -67,10 +61,15 @@ public class Save
 
 	public int GetCosmeticCount()
 	{
+		return CountTrue(unlockCosmetics);
+	}
+
+	private static int CountTrue(bool[] flags)
+	{
 		int count = 0;
-		for (int i = 0; i < unlockCosmetics.Length; i++)
+		for (int i = 0; i < flags.Length; i++)
 		{
-			if (unlockCosmetics[i])
+			if (flags[i])
 				count++;
 		}
 		return count;

@@ -221,7 +221,7 @@ namespace UnityEngine
 
         static void Advance(Coroutine c)
         {
-            c.waitingOn = null; c.resumeTime = 0; c.endOfFrame = c.fixedWait = false;
+            c.waitingOn = null; c.resumeTime = 0; c.endOfFrame = false;
             c.resumeFrame = Time.frameCount + 1;
             while (c.stack.Count > 0 && !c.done)
             {
@@ -237,7 +237,6 @@ namespace UnityEngine
                     case null: return;
                     case WaitForSeconds w: c.resumeTime = Time.time + w.seconds; return;
                     case WaitForEndOfFrame _: c.endOfFrame = true; return;
-                    case WaitForFixedUpdate _: c.fixedWait = true; return;
                     case Coroutine other: if (!other.done) { c.waitingOn = other; return; } continue;
                     case IEnumerator nested: c.stack.Push(nested); continue;
                     default: return;
@@ -264,7 +263,7 @@ namespace UnityEngine
 
         static bool ReadyAfterUpdate(Coroutine c)
         {
-            if (c.endOfFrame || c.fixedWait) return false;
+            if (c.endOfFrame) return false;
             if (c.waitingOn != null) return c.waitingOn.done;
             return Time.frameCount >= c.resumeFrame && Time.time >= c.resumeTime;
         }
@@ -276,9 +275,6 @@ namespace UnityEngine
 
         internal static void CancelInvokes(MonoBehaviour owner, string method) =>
             invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            invokes.Any(i => i.owner == (object)owner && i.method == method);
 
         static void RunInvokes()
         {
@@ -404,7 +400,7 @@ namespace UnityEngine
             if (st is RectTransform sr)
             {
                 RectTransform r = go.transform.ReplaceWithRect();
-                r.sizeDelta = sr.sizeDelta; r.anchorMin = sr.anchorMin; r.anchorMax = sr.anchorMax; r.pivot = sr.pivot;
+                r.sizeDelta = sr.sizeDelta;
             }
             go.transform.localPos = st.localPos; go.transform.localRot = st.localRot; go.transform.localScl = st.localScl;
             map[st] = go.transform;
@@ -510,7 +506,6 @@ namespace UnityEngine
             {
                 foreach (MonoBehaviour mb in Running()) Send(mb, "FixedUpdate");
                 Physics.Step();
-                ResumeRoutines(c => c.fixedWait);
                 Time.EndFixedStep();
             }
             RunStarts();

@@ -93,9 +93,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -111,16 +109,14 @@ namespace UnityEngine
         JoystickButton10, JoystickButton11, JoystickButton12
     }
 
-    /// <summary>Input as the host sets it: a "down" lasts one frame; held buttons, keys and axes
-    /// stay until released.</summary>
+    /// <summary>Input as the host sets it: a "down" lasts one frame; axes stay until set again.</summary>
     public static class Input
     {
-        static readonly HashSet<string> buttonsDown = new HashSet<string>(), buttonsHeld = new HashSet<string>(), buttonsPressed = new HashSet<string>();
-        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>(), keysPressed = new HashSet<KeyCode>();
+        static readonly HashSet<string> buttonsDown = new HashSet<string>();
+        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static readonly bool[] mouseDown = new bool[3], mouseHeld = new bool[3];
+        static bool mouseDown;
         static Touch[] touchList = new Touch[0];
-        static bool tapEnds;
 
         public static Vector3 mousePosition { get; set; }
         public static Vector3 acceleration { get; set; }
@@ -128,28 +124,22 @@ namespace UnityEngine
 
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static bool GetButton(string buttonName) => buttonsHeld.Contains(buttonName);
         public static bool GetButtonDown(string buttonName) => buttonsDown.Contains(buttonName);
-        public static bool GetKey(KeyCode key) => keysHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetMouseButton(int button) => mouseHeld[button];
-        public static bool GetMouseButtonDown(int button) => mouseDown[button];
+        public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
         public static int touchCount => touchList.Length;
         public static Touch[] touches => (Touch[])touchList.Clone();
-        public static Touch GetTouch(int index) => touchList[index];
         public static string[] GetJoystickNames() => joystickNames;
         public static void ResetInputAxes()
         {
-            axes.Clear(); buttonsDown.Clear(); buttonsHeld.Clear(); keysDown.Clear(); keysHeld.Clear();
+            axes.Clear(); buttonsDown.Clear(); keysDown.Clear();
         }
 
         // ----- the host's side -----
         /// <summary>Presses a button for one frame.</summary>
-        public static void PressButton(string name) { buttonsDown.Add(name); buttonsHeld.Add(name); buttonsPressed.Add(name); }
-        public static void HoldButton(string name, bool held) { if (held) { buttonsDown.Add(name); buttonsHeld.Add(name); } else buttonsHeld.Remove(name); }
+        public static void PressButton(string name) => buttonsDown.Add(name);
         /// <summary>Presses a key for one frame.</summary>
-        public static void PressKey(KeyCode key) { keysDown.Add(key); keysHeld.Add(key); keysPressed.Add(key); }
-        public static void HoldKey(KeyCode key, bool held) { if (held) { keysDown.Add(key); keysHeld.Add(key); } else keysHeld.Remove(key); }
+        public static void PressKey(KeyCode key) => keysDown.Add(key);
         /// <summary>Holds an axis at a value until it is set again (0 releases it).</summary>
         public static void SetAxis(string name, float value) => axes[name] = value;
         /// <summary>A one-frame touch at a screen point (the mouse button follows, as on a phone).</summary>
@@ -157,25 +147,20 @@ namespace UnityEngine
         {
             touchList = new[] { new Touch { position = position, phase = TouchPhase.Began } };
             mousePosition = position;
-            mouseDown[0] = mouseHeld[0] = true;
-            tapEnds = true;
+            mouseDown = true;
         }
 
         internal static void EndFrame()
         {
             buttonsDown.Clear(); keysDown.Clear();
-            foreach (string b in buttonsPressed) buttonsHeld.Remove(b);
-            foreach (KeyCode k in keysPressed) keysHeld.Remove(k);
-            buttonsPressed.Clear(); keysPressed.Clear();
-            mouseDown[0] = mouseDown[1] = mouseDown[2] = false;
-            if (tapEnds) { touchList = new Touch[0]; mouseHeld[0] = false; tapEnds = false; }
+            mouseDown = false;
+            touchList = new Touch[0];
         }
 
         internal static void Clear()
         {
-            ResetInputAxes(); buttonsPressed.Clear(); keysPressed.Clear();
-            touchList = new Touch[0]; tapEnds = false; mousePosition = Vector3.zero; acceleration = Vector3.zero;
-            for (int i = 0; i < 3; i++) mouseDown[i] = mouseHeld[i] = false;
+            ResetInputAxes(); EndFrame();
+            mousePosition = Vector3.zero; acceleration = Vector3.zero; joystickNames = new string[0];
         }
     }
 

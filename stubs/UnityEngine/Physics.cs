@@ -11,7 +11,6 @@ namespace UnityEngine
     public class PhysicMaterial : Object
     {
         public float staticFriction { get; set; } = 0.6f;
-        public float dynamicFriction { get; set; } = 0.6f;
         public PhysicMaterialCombine frictionCombine { get; set; }
     }
 
@@ -19,8 +18,7 @@ namespace UnityEngine
     {
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
-        public float mass { get; set; } = 1f;
-        public float drag { get; set; }
+        float mass = 1f;
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public RigidbodyInterpolation interpolation { get; set; }
@@ -32,27 +30,22 @@ namespace UnityEngine
         public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            if (isKinematic) return;
-            velocity += mode switch
-            {
-                ForceMode.Force => force * (Time.fixedDeltaTime / mass),
-                ForceMode.Acceleration => force * Time.fixedDeltaTime,
-                ForceMode.Impulse => force / mass,
-                _ => force
-            };
+            if (!isKinematic) velocity += Change(force, mode);
         }
         public void AddForceAtPosition(Vector3 force, Vector3 position) => AddForce(force, ForceMode.Force);
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
-            if (isKinematic) return;
-            angularVelocity += mode switch
-            {
-                ForceMode.Force => torque * (Time.fixedDeltaTime / mass),
-                ForceMode.Acceleration => torque * Time.fixedDeltaTime,
-                ForceMode.Impulse => torque / mass,
-                _ => torque
-            };
+            if (!isKinematic) angularVelocity += Change(torque, mode);
         }
+
+        /// <summary>The change of speed a force or torque makes in one fixed step, by its mode.</summary>
+        Vector3 Change(Vector3 amount, ForceMode mode) => mode switch
+        {
+            ForceMode.Force => amount * (Time.fixedDeltaTime / mass),
+            ForceMode.Acceleration => amount * Time.fixedDeltaTime,
+            ForceMode.Impulse => amount / mass,
+            _ => amount
+        };
         public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddTorque(new Vector3(x, y, z), mode);
         public void AddRelativeTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(new Vector3(x, y, z)), mode);
 
@@ -60,7 +53,6 @@ namespace UnityEngine
         {
             if (isKinematic) return;
             if (useGravity) velocity += Physics.gravity * dt;
-            if (drag > 0) velocity *= 1f / (1f + drag * dt);
             transform.position += velocity * dt;
             if (angularVelocity != Vector3.zero)
                 transform.rotation = Quaternion.Euler(angularVelocity * (Mathf.Rad2Deg * dt)) * transform.rotation;
@@ -164,7 +156,6 @@ namespace UnityEngine
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-        public static bool queriesHitTriggers { get; set; } = true;
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
@@ -202,7 +193,7 @@ namespace UnityEngine
             hit = default;
             if (direction == Vector3.zero) return false;
             Vector3 dir = direction.normalized;
-            bool hitTriggers = qti == QueryTriggerInteraction.Collide || (qti == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+            bool hitTriggers = qti == QueryTriggerInteraction.Collide || qti == QueryTriggerInteraction.UseGlobal;
             float best = float.PositiveInfinity;
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
             {
