@@ -4,7 +4,7 @@
 // from Unity's source.
 namespace UnityEngine
 {
-    // A fired trigger stays true (GetBool) until ResetTrigger; no state machine consumes it.
+    // A fired trigger stays true (GetBool): no state machine consumes it.
     // The current state is whatever Play(stateName) last set (the host does it).
     public class Animator : Behaviour
     {
@@ -20,7 +20,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
         public void SetTrigger(string name) => bools[name] = true;
-        public void ResetTrigger(string name) => bools[name] = false;
 
         public void Play(string stateName) => this.stateName = stateName ?? "";
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(stateName);

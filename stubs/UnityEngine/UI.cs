@@ -19,7 +19,6 @@ namespace UnityEngine.Events
         List<UnityAction> persistent = new List<UnityAction>(), runtime = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => runtime.Add(call);
-        public void RemoveListener(UnityAction call) => runtime.Remove(call);
         public void RemoveAllListeners() => runtime.Clear();
         public void AddPersistentListener(UnityAction call) => persistent.Add(call);
 
@@ -42,7 +41,6 @@ namespace UnityEngine.Events
         List<UnityAction<T0>> persistent = new List<UnityAction<T0>>(), runtime = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => runtime.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => runtime.Remove(call);
         public void RemoveAllListeners() => runtime.Clear();
         public void AddPersistentListener(UnityAction<T0> call) => persistent.Add(call);
 
