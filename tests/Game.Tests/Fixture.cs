@@ -37,15 +37,11 @@ public abstract class GameTest
     protected static string TextAt(string path) => Find(path).GetComponent<Text>().text;
     protected static void Click(string path) { EngineHost.Click(Find(path)); EngineHost.Step(); }
 
-    protected static T Get<T>(object target, string name) =>
-        (T)Member(target.GetType(), name, out object owner, target).GetValue(owner);
-    protected static void Set(object target, string name, object value) =>
-        Member(target.GetType(), name, out object owner, target).SetValue(owner, value);
-    protected static T GetStatic<T>(Type type, string name) => (T)Member(type, name, out object o, null).GetValue(null);
+    protected static T Get<T>(object target, string name) => (T)Member(target.GetType(), name).GetValue(target);
+    protected static void Set(object target, string name, object value) => Member(target.GetType(), name).SetValue(target, value);
 
-    static FieldInfo Member(Type type, string name, out object owner, object target)
+    static FieldInfo Member(Type type, string name)
     {
-        owner = target;
         for (Type t = type; t != null; t = t.BaseType)
         {
             FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
