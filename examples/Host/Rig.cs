@@ -157,6 +157,7 @@ public static partial class Scenes
         Kit.Button(canvas + "/Game Over/Hub", gm.GoToHub);
         Kit.Button(canvas + "/Game Over/Restart", gm.RestartLevel);
         Kit.Button(canvas + "/Game Over/Revive", () => gm.LaunchAd("revive"));
+        Kit.Text(canvas + "/Game Over/Revive/Label");
         Kit.Text(canvas + "/Game Over/Revive/Text", "REVIVE");
         Kit.Add<AdButton>(canvas + "/Game Over/Revive");
 
@@ -183,6 +184,7 @@ public static partial class Scenes
         Kit.Button(end + "/Buttons/Fast Restart", gm.RestartLevel);
         Kit.Text(end + "/Buttons/Fast Restart/Text", "FAST RESTART");
         Kit.Button(end + "/Buttons/2x Coins", () => gm.LaunchAd("doubleCoins"));
+        Kit.Text(end + "/Buttons/2x Coins/Label");
         Kit.Text(end + "/Buttons/2x Coins/Text", "2x");
         Kit.Add<AdButton>(end + "/Buttons/2x Coins");
         Kit.Button(end + "/Buttons/Rate", gm.RateApp);

@@ -140,6 +140,8 @@ public class PlayerTests : GameTest
         EngineHost.Step(20);
         Assert.Equal(Color.white, P.playerMaterial.color);
         Assert.Equal(Vector3.zero, T.GetChild(0).localScale);
+        float[] blink = Enumerable.Range(0, 40).Select(_ => { EngineHost.Step(); return T.GetChild(0).localScale.x; }).ToArray();
+        Assert.True(blink.Contains(0f) && blink.Contains(1f));
         Assert.InRange(Find(UI + "Health/Fill").GetComponent<Image>().fillAmount, 0.66f, 0.72f);
         Object.Destroy(spikes);
         T.position = Find("Heart").transform.position;

@@ -438,7 +438,7 @@ public class TitleTests : GameTest
         Click(C + "Timer/Help");
         GameObject bubble = Find("Canvas/Options/Help Bubble");
         Assert.True(bubble.activeSelf);
-        Assert.Equal(("help_timer", new Vector3(120, 80, 0)), (TextAt("Canvas/Options/Help Bubble/Text"), bubble.transform.position));
+        Assert.Equal(("在关卡中显示计时器。", new Vector3(120, 80, 0)), (TextAt("Canvas/Options/Help Bubble/Text"), bubble.transform.position));
         Tap();
         Assert.False(bubble.activeSelf);
     }
