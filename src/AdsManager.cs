@@ -108,6 +108,10 @@ public partial class AdsManager : MonoBehaviour
                 {
                     RewardCoinDetector();
                 }
+                if (_reward == "6hp")
+                {
+                    Reward6HP();
+                }
                 if (_reward != "100coins" && _reward != "revive")
                 {
                     Debug.Log("组件AdsManager-------ShowAd(222)");

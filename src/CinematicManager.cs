@@ -239,6 +239,7 @@ public class CinematicManager : MonoBehaviour
         currentCinematic++;
         // Stopping by name only works because the coroutine was started by the same name.
         StopCoroutine("TextAnimation");
+        animationRunning = false;
 
         if (currentCinematic < cinematicQueue.Length)
         {

@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 public class Joystick : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointerUpHandler
 {
 	RectTransform stickRect; Vector2 stickPos; float stickSize, anchoredStickSize;
-	Vector2 rawInput, fingerStartPos; public static Vector2 input; bool movingStick;
+	Vector2 rawInput, fingerStartPos; public static Vector2 input; bool movingStick; int fingerId;
 
 	void Start()
 	{
@@ -49,6 +49,7 @@ public class Joystick : MonoBehaviour, IDragHandler, IPointerDownHandler, IPoint
 		if (!movingStick)
 		{
 			movingStick = true;
+			fingerId = data.pointerId;
 			fingerStartPos = data.position;
 			OnDrag(data);
 		}
@@ -56,6 +57,8 @@ public class Joystick : MonoBehaviour, IDragHandler, IPointerDownHandler, IPoint
 
 	public virtual void OnPointerUp(PointerEventData data)
 	{
+		// Only the finger that claimed the stick releases it.
+		if (data.pointerId != fingerId) return;
 		movingStick = false;
 		stickRect.position = stickPos;
 		rawInput = Vector2.zero;

@@ -65,14 +65,13 @@ public class SettingsManager : MonoBehaviour
 
             SetTargetFramerate(Mathf.Clamp(PlayerPrefs.GetInt("framerate", 2), 0, 2));
 
-            // The flower and bird prefs have no default, so a missing key reads 0 and hides them
-            // in the intro. The options screen defaults both to shown.
-            ToggleFlowers(PlayerPrefs.GetInt("showFlowers") == 1);
+            // A missing key takes the options screen's default: flowers and birds shown, volumes 100.
+            ToggleFlowers(PlayerPrefs.GetInt("showFlowers", 1) == 1);
 
-            ToggleBirds(PlayerPrefs.GetInt("showBirds") == 1);
+            ToggleBirds(PlayerPrefs.GetInt("showBirds", 1) == 1);
 
-            SetMusicVolume(PlayerPrefs.GetInt("music"));
-            SetSFXVolume(PlayerPrefs.GetInt("sfx"));
+            SetMusicVolume(PlayerPrefs.GetInt("music", 100));
+            SetSFXVolume(PlayerPrefs.GetInt("sfx", 100));
 
             return;
         }
@@ -154,14 +153,14 @@ public class SettingsManager : MonoBehaviour
 
         float value = Mathf.Clamp(PlayerPrefs.GetInt(pref, defaultValue), slider.minValue, slider.maxValue);
 
-        // Setting a slider to its current value raises no onValueChanged. Moving it to 0 first
-        // forces the handler to run when the real value is set below.
+        // Setting a slider to its current value raises no onValueChanged. Moving it to the far end
+        // of its range first forces the handler to run when the real value is set below.
         if(slider.value == value)
         {
             
             
             
-            slider.value = 0;
+            slider.value = value == slider.minValue ? slider.maxValue : slider.minValue;
         }
 
         slider.value = value;

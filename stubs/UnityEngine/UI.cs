@@ -80,6 +80,7 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
+        public int pointerId { get; set; }
     }
 
     public class UIBehaviour : MonoBehaviour { }

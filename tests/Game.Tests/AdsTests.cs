@@ -137,6 +137,7 @@ public class AdsTests : GameTest
     [Theory]
     [InlineData("6hp", "speedrun", 0)]
     [InlineData("6hp", "", 1)]
+    [InlineData("6hp", "donator", 0)]
     [InlineData("coinDetector", "", 1)]
     [InlineData("coinDetector", "donator", 0)]
     [InlineData("100coins", "donator", 2)]
@@ -145,6 +146,7 @@ public class AdsTests : GameTest
         SaveManager.speedrunSave = who == "speedrun";
         if (who == "donator") StandInStore.MakeAvailable(true, false);
         Play("hub");
+        PlayerController.doubleLife = false;
         GameManager.instance.LaunchAd(reward);
         GameManager.instance.LaunchAd(reward);
         Assert.Equal(videos, ChannelSdkRecord.Shows("3"));

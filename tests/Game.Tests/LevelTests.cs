@@ -278,7 +278,7 @@ public class LevelTests : GameTest
         AudioSource[] made = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.clip == clip).ToArray();
         Assert.Equal(2, made.Length);
         AudioSource s3 = made.Single(a => a.spatialBlend != 0), s2 = made.Single(a => a.spatialBlend == 0);
-        Assert.Equal((new Vector3(1, 2, 3), 0.4f, 15f), (s3.transform.position, s3.volume, s3.maxDistance));
+        Assert.Equal((new Vector3(1, 2, 3), 0.4f, 15f, true), (s3.transform.position, s3.volume, s3.maxDistance, s3.isPlaying));
         Assert.InRange(s3.pitch, 0.9f, 1.1f);
         Assert.Equal((Camera.main.transform.position, 0.8f, true), (s2.transform.position, s2.volume, s2.isPlaying));
         Assert.InRange(s2.pitch, 1.4f, 1.8f);

@@ -219,7 +219,10 @@ public class TitleTests : GameTest
         foreach (var (key, v) in new[] { ("shadows", 3), ("music", 0), ("sfx", 25), ("cameraSensitivity", 2), ("framerate", 0),
             ("showFlowers", 0), ("showTimer", 1), ("keyHelp", 0), ("speedrunMode", 1), ("shickaTips", 0), ("invertCamera", 1) })
             PlayerPrefs.SetInt(key, v);
-        Load("save_select");
+        Scenes.RegisterAll();
+        EngineHost.LoadFirstScene("save_select");
+        Set(SliderAt("Music Volume"), "current", 0f);   // the scene's slider already sits at the saved 0
+        EngineHost.Step();
         Assert.Equal((3f, 0f, 25f, 2f, 0f), (SliderAt("Quality").value, SliderAt("Music Volume").value,
             SliderAt("SFX Volume").value, SliderAt("Camera Sensitivity").value, SliderAt("Framerate").value));
         Assert.Equal(("画质 : 高", "音乐 : 0%", "音效 : 25%", "镜头灵敏度 : 高", "帧率 : 15 帧"), (Label("Quality"),
@@ -269,7 +272,7 @@ public class TitleTests : GameTest
     }
 
     [Fact]
-    public void IntroSilentForm_HidesFlowersAndBirdsByTheirPrefs_AndLeavesTheTreesWhole()
+    public void IntroSilentForm_HidesFlowersByTheirPref_TakesTheOptionsDefaultsForMissingPrefs_AndLeavesTheTreesWhole()
     {
         GameObject bird = null, flowers = null;
         EngineHost.RegisterScene("intro", 1, () =>
@@ -285,9 +288,11 @@ public class TitleTests : GameTest
             Kit.Add<MeshRenderer>("Trees/Tree/Leaves");
             Kit.Add<SettingsManager>("Canvas");
         });
-        EngineHost.LoadFirstScene("intro");       // no prefs yet: shadows 1 (fast trees), flowers and birds 0
+        PlayerPrefs.SetInt("showFlowers", 0);     // no other prefs yet: shadows 1 (fast trees), birds on, volumes 100
+        EngineHost.LoadFirstScene("intro");
         EngineHost.Step();
-        Assert.False(flowers.activeSelf || bird.activeSelf);
+        Assert.Equal((false, true), (flowers.activeSelf, bird.activeSelf));
+        Assert.Equal((1f, 1f), (Camera.main.GetComponent<AudioSource>().volume, GameManager.sfxVolume));
         Assert.Equal(new[] { Vector3.up }, Find("Trees/Tree/Leaves").GetComponent<MeshFilter>().mesh.vertices);
         Assert.Empty(EngineHost.Errors);
     }
