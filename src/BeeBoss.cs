@@ -136,9 +136,11 @@ public class BeeBoss : MonoBehaviour
     {
         Debug.Log("组件BeeBoss--------NextAttack()");
         yield return new WaitForSeconds(0.5f);
-        while (!paused)
+        while (true)
         {
             yield return new WaitForSeconds(1f);
+            // While the fight is paused the loop idles, so ResumeBoss has only to clear the flag.
+            if (paused) continue;
             // Every third attack is a charge; after attack 12 charges come in pairs.
             if (attackCount % 3 != 2)
             {

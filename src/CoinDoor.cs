@@ -60,7 +60,7 @@ public class CoinDoor : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		if (other.CompareTag("Player") && GameManager.coinCount >= doorCondition)
+		if (other.CompareTag("Player") && !doorIsOpening && GameManager.coinCount >= doorCondition)
 		{
 			StartCoroutine("OpenDoor");
 			SaveManager.GetCurrentSave().coinDoors[GameManager.GetLevelSuffix() - 1] = true;

@@ -10,6 +10,9 @@ public class FishAI : MonoBehaviour
 
     void Start()
     {
+        // OnEnable runs before Start on the first activation, so the running loop is replaced
+        // rather than doubled.
+        StopCoroutine("ChangeDirection");
         StartCoroutine("ChangeDirection");
     }
 

@@ -241,12 +241,12 @@ public class GuardianBoss : MonoBehaviour
             currentAttack = 1;
             anim.SetInteger("attack", 1);
             yield return new WaitForSeconds(3f);
-            // If the boss was hit during the 3 s wind-up, the shockwave is cancelled, but the
-            // sequence still advances.
-            if (!hitAnim)
+            // If the boss was hit or paused during the 3 s wind-up, the shockwave is cancelled, but
+            // the sequence still advances.
+            if (!hitAnim && !paused)
             {
                 Camera.main.GetComponent<CameraController>().ShakeScreen(1, 1.5f);
-                StartCoroutine(GroundAttackCollider());
+                StartCoroutine("GroundAttackCollider");
                 GameManager.instance.Create2DSound(hammerSound, 90, 110, 1f, false);
             }
             yield return new WaitForSeconds(1f);
@@ -256,9 +256,13 @@ public class GuardianBoss : MonoBehaviour
                 sequenceIndex = 0;
             }
             nextGroundAttack = Time.time + attackSequence[sequenceIndex];
-            anim.SetInteger("attack", 0);
-            currentAttack = 0;
-            StartCoroutine(FootstepSound());
+            // A hit or a resume has already cleared this attack, and another may have begun since.
+            if (currentAttack == 1)
+            {
+                anim.SetInteger("attack", 0);
+                currentAttack = 0;
+                StartCoroutine(FootstepSound());
+            }
         }
     }
 
@@ -320,6 +324,7 @@ public class GuardianBoss : MonoBehaviour
         Debug.Log("组件GuardianBoss-------PauseBoss()");
         paused = true;
         anim.SetInteger("attack", 0);
+        StopCoroutine("GroundAttackCollider");
         if (groundAttack != null)
         {
             Destroy(groundAttack);

@@ -97,9 +97,9 @@ public class PlayableShicka : MonoBehaviour
             Camera.main.transform.position = transform.position + new Vector3(0f, 15f, -20f);
             anim.SetFloat("speed", Joystick.input.sqrMagnitude);
 
-            // While more than 2 platforms remain, falling below -10 respawns at height 0 for one
+            // While more than 4 platforms remain, falling below -10 respawns at height 0 for one
             // damage. With 4 or fewer left, the limit becomes -30 with respawn at -25.
-            if (arena.childCount > 2 && transform.position.y < -10f)
+            if (arena.childCount > 4 && transform.position.y < -10f)
             {
                 transform.position = new Vector3(500f, 0f, 0f);
                 Damage();

@@ -13,9 +13,10 @@ public class TempleButton : MonoBehaviour
 		}
 	}
 
-    void OnTriggerExit()
+    void OnTriggerExit(Collider other)
     {
         Debug.Log("组件TempleButton--------OnTriggerExit()");
-        path.StartSound();
+        if (other.CompareTag("Player"))
+            path.StartSound();
     }
  }

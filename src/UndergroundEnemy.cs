@@ -13,10 +13,10 @@ public class UndergroundEnemy : MonoBehaviour
     ParticleSystem clodSpawner;
 
     /// <summary>
-    /// Static: the first enemy to Update each frame casts the ray using its own areaCollider, and
-    /// LateUpdate clears the flag.
+    /// Per enemy: each one casts the ray against its own areaCollider once a frame, and LateUpdate
+    /// clears the flag.
     /// </summary>
-    private static bool playerChecked, playerInArea, lastPlayerInArea;
+    private bool playerChecked, playerInArea, lastPlayerInArea;
     private Rigidbody playerBody;
     public LayerMask playerCheckLayer;
     Vector3 startPos;
@@ -41,8 +41,8 @@ public class UndergroundEnemy : MonoBehaviour
             playerChecked = true;
         }
         
-        // Since LateUpdate syncs both flags, a change is seen by every enemy for exactly one
-        // frame, and each one resets.
+        // Since LateUpdate syncs both flags, a change of this enemy's area is seen for exactly one
+        // frame, and the enemy resets.
         if (playerInArea != lastPlayerInArea)
         {
         	transform.position = startPos;

@@ -151,6 +151,11 @@ public class UndergroundFX : MonoBehaviour
                 GameObject.Find("Directional Light").GetComponent<Light>().intensity = alpha;
             yield return new WaitForEndOfFrame();
         }
+        // The loop stops short of alpha 1, so the targets are set exactly at the end.
+        RenderSettings.ambientSkyColor = targetColors[0];
+        RenderSettings.ambientEquatorColor = targetColors[1];
+        RenderSettings.ambientGroundColor = targetColors[2];
+        GameObject.Find("Directional Light").GetComponent<Light>().intensity = enter ? 0f : 1f;
 
         // The light is switched off only after it has faded out.
         if (enter)

@@ -238,6 +238,9 @@ public class YetiBoss : MonoBehaviour
 			{
 				invincible = false;
 				yield return new WaitForSeconds(7);
+				// An unhit stun window ends like a hit one: shielded again, with the count restarted.
+				invincible = true;
+				nextStun = (byte)(5 + (3 - health) * 3);
 
 				if (Vector3.Distance(transform.position, PlayerController.t.position) < 6)
 				{
@@ -330,6 +333,7 @@ public class YetiBoss : MonoBehaviour
 		}
 
 		currentAttack = 0;
+		invincible = true;
 		anim.SetInteger("attack", 0);
 		GameManager.instance.SwitchMusic(2);
 		lastRoutine = StartCoroutine(NextAttack());

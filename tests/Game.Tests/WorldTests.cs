@@ -146,7 +146,7 @@ public class WorldTests : GameTest
         Assert.InRange(Tr("Line").localScale.x, 79, 80.1f);
         bee.PauseBoss();
         float lava = Tr("Lava").position.y;
-        Wait(0.5f);
+        Wait(2f);                                    // the charge ends while paused
         Assert.Equal(lava, Tr("Lava").position.y);
         bee.ResumeBoss();
         Wait(0.5f);
@@ -154,7 +154,7 @@ public class WorldTests : GameTest
         Wait(0.6f);
         Assert.Equal((null, 3), (Find("Line"), Tr("Arena").childCount));
         Set(bee, "attackCount", 9);
-        Wait(3.1f);
+        Wait(1.6f);
         Assert.InRange(C<SphereCollider>("Wave(Clone)").radius, 3, 10);
         Set(bee, "attackCount", 24);
         Wait(3f);
@@ -200,6 +200,12 @@ public class WorldTests : GameTest
         Assert.Equal((null, 0), (Find("Wave(Clone)"), Move(g)));
         g.ResumeBoss();
         Assert.Equal((Vector3.forward * 50, new Vector3(0, 1, 70)), (g.transform.position, P.position));
+        Go(new Vector3(0, 25, 85), 4f);
+        Assert.Equal(1, Move(g));
+        g.PauseBoss();                               // paused in the wind-up: no shockwave comes
+        Wait(3.3f);
+        Assert.Null(Find("Wave(Clone)"));
+        g.ResumeBoss();
 
         Go(g.transform.position + Vector3.forward * 10);
         Assert.Equal(2, Move(g));
@@ -320,6 +326,12 @@ public class WorldTests : GameTest
         Assert.Equal((2, new Vector3(50, -10, -75)), (Move(y), y.snowBallTarget.position));
         Set(y, "nextStun", (byte)0);
         Wait(3f);
+        Assert.Equal(0, Move(y));
+        Wait(8f);                                    // an unhit stun ends: shielded, attacking again
+        Hit(y, Attack);
+        Assert.Equal((1, 3, 4), (Move(y), (int)Get<byte>(y, "health"), (int)Get<byte>(y, "nextStun")));
+        Set(y, "nextStun", (byte)0);
+        Wait(3.5f);
         Assert.Equal(0, Move(y));
         Hit(y, Attack);
         Assert.Equal((2, 8, Color.red), (Get<byte>(y, "health"), Get<byte>(y, "nextStun"), Skin(y).color));
@@ -466,6 +478,13 @@ public class WorldTests : GameTest
             Kit.Animation("Shark/Model", Kit.AnimClip("bite", 0.5f));
             Add<ParticleSystem>("Shark/Clods");
             Add<UndergroundEnemy>("Shark", u => (u.areaCollider, u.playerCheckLayer) = (Kit.At("Sand").GetComponent<Collider>(), 1));
+            // A second shark in a sand pit of its own, far off.
+            Kit.At("Pit", new Vector3(100, -1, 0));
+            Add<BoxCollider>("Pit", c => c.size = new Vector3(40, 1, 40));
+            Kit.At("Pit Shark", new Vector3(100, 0, -10));
+            Kit.Animation("Pit Shark/Model", Kit.AnimClip("bite", 0.5f));
+            Add<ParticleSystem>("Pit Shark/Clods");
+            Add<UndergroundEnemy>("Pit Shark", u => (u.areaCollider, u.playerCheckLayer) = (Kit.At("Pit").GetComponent<Collider>(), 1));
             Kit.At("Dummy", Vector3.right * 2);
             Add<MeshRenderer>("Dummy", r => r.sharedMaterial = Mat());
             Add<Rigidbody>("Dummy", b => b.useGravity = false);
@@ -477,6 +496,7 @@ public class WorldTests : GameTest
         Go(Vector3.zero, 0.5f);
         Assert.True(clods.isPlaying);
         Assert.InRange(shark.position.z, -17.6f, -17.4f);
+        Assert.Equal(new Vector3(100, 0, -10), Tr("Pit Shark").position);
         Go(shark.position + Vector3.forward * 3);
         Assert.True(shark.GetChild(0).GetComponent<Animation>().isPlaying && !clods.isPlaying);
         Wait(0.55f);
@@ -510,6 +530,10 @@ public class WorldTests : GameTest
             Add<BirdsAI>("Flock", b => b.colors = new[] { Color.red, Color.blue });
             Kit.At("School/Fish", Vector3.down * 50);
             Add<FishAI>("School", f => (f.waterRenderer, f.waterHeight) = (Add<MeshRenderer>("Water"), -45));
+            // A fish between two walls turns round once on each turn of its school.
+            Kit.At("Pen/Fish", Vector3.down * 80);
+            foreach (int z in new[] { 2, -2 }) Add<BoxCollider>("Pen Wall " + z, c => c.size = new Vector3(4, 4, 0.2f)).transform.position = new Vector3(0, -80, z);
+            Add<FishAI>("Pen", f => (f.waterRenderer, f.waterHeight) = (C<MeshRenderer>("Water"), -45));
             Add<Light>("Directional Light");
             Kit.At("Cave", Vector3.left * 20);
             Trigger("Cave");
@@ -529,7 +553,9 @@ public class WorldTests : GameTest
         Color Plume(int i) => C<Renderer>("Flock/" + i + "/2").material.color;
         Assert.Equal(Color.red + Color.blue, Plume(0) + Plume(1));
         P.GetComponent<Rigidbody>().velocity = Vector3.right * 3;
-        Wait(0.5f);
+        Wait(0.4f);
+        Assert.True(Tr("Pen/Fish").forward.z < -0.99f);
+        Wait(0.1f);
         Assert.InRange(Vector3.Distance(Tr("School/Fish").position, Vector3.down * 50), 1.9f, 2.2f);
         Assert.InRange(C<EmissionColors>("Glow").target.GetColor("_EmissionColor").b, 0.2f, 0.3f);
         Assert.InRange(C<Renderer>("River").material.GetTextureOffset("_MainTex").x, 0.95f, 1.05f);
