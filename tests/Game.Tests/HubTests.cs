@@ -1,4 +1,4 @@
-// Hub, studio and arcade (H1-H7): the host's "hub", and an "arcade" built here on the shared rig.
+// Hub, studio and arcade: the host's "hub", and an "arcade" built here on the shared rig.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -31,7 +31,7 @@ public class HubTests : GameTest
         EngineHost.Step(2);
     }
 
-    // ---- H1 hub start ----
+    // ---- hub start ----
 
     [Fact]
     public void HubStartShowsSavedBearsRowsTrophiesAndCoins()
@@ -86,7 +86,7 @@ public class HubTests : GameTest
         Assert.True(On(PlayerUI));
     }
 
-    // ---- H2 level start ----
+    // ---- level start ----
 
     [Fact]
     public void WalkingOntoTheLevel1PadOpensItsDialogAndGoLoadsLevel1()
@@ -137,7 +137,7 @@ public class HubTests : GameTest
         Assert.Equal("hive", Scene);
     }
 
-    // ---- H3 hub extras (shop and donation cancel: above) ----
+    // ---- hub extras (shop and donation cancel: above) ----
 
     [Theory]
     [InlineData("No")]
@@ -184,7 +184,7 @@ public class HubTests : GameTest
         Assert.NotEqual(travelling.position, Camera.main.transform.position);
     }
 
-    // ---- H4 studio ----
+    // ---- studio ----
 
     static int Pick(Cosmetic.CosmeticType type) => List.FindIndex(c => c.type == type && c.rarity == Cosmetic.Rarity.Common);
     static string Item(int i) => StudioMain + "/Panel/Viewport/" + new[] { "Head", "Body", "Skin", "Shicka" }[(int)List[i].type] + "/" + i;
@@ -257,7 +257,7 @@ public class HubTests : GameTest
         Assert.Equal(refund, S.coins);
     }
 
-    // ---- H5 cosmetic catalogue ----
+    // ---- cosmetic catalogue ----
 
     [Fact]
     public void CatalogueListsEveryCosmeticOnceSortedByTypeRarityAndName()
@@ -295,7 +295,7 @@ public class HubTests : GameTest
         Assert.InRange(Rolls()[0], 2050, 2350);
     }
 
-    // ---- H6 arcade ----
+    // ---- arcade ----
 
     // "arcade": the rig, the exit door and its panel, the coin holder and jump pads (templates
     // first), the parkour, the race and its quad bike.
@@ -447,7 +447,7 @@ public class HubTests : GameTest
         Assert.Equal(lapTime, Get<float>(race, "bestTime"), 0);
     }
 
-    // ---- H7 signs and the news board ----
+    // ---- signs and the news board ----
 
     [Fact]
     public void BearSignShowsItsHelpAndTalksInTheBearsNameOnAttack()

@@ -1,4 +1,4 @@
-// P1-P10: the bear in "level_1"; each test's own props stand in for the scenes holding them.
+// The bear in "level_1"; each test's own props stand in for the scenes holding them.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -37,7 +37,7 @@ public class PlayerTests : GameTest
         return c;
     }
 
-    // ---- P1 moving ----
+    // ---- moving ----
 
     [Fact]
     public void StickRunsAndJumpJumpsThenDoubleJumps()
@@ -126,7 +126,7 @@ public class PlayerTests : GameTest
         Assert.True(T.position.x > 0.9f);
     }
 
-    // ---- P2 health ----
+    // ---- health ----
 
     [Fact]
     public void DamageTriggerHurtsAndBlinksTheBearAndAHeartHeals()
@@ -177,7 +177,7 @@ public class PlayerTests : GameTest
         Assert.Empty(EngineHost.Errors);
     }
 
-    // ---- P3 water ----
+    // ---- water ----
 
     static WaterController Water(Vector2 current)
     {
@@ -230,7 +230,7 @@ public class PlayerTests : GameTest
         Assert.Equal(5f, Find(UI + "Oxygen").GetComponent<Slider>().value, 0);
     }
 
-    // ---- P4 climbing ----
+    // ---- climbing ----
 
     static Climbable Wall(float height) => Box("Vines", new Vector3(0, height / 2, 0.8f), new Vector3(2, height, 1), true).AddComponent<Climbable>();
 
@@ -268,7 +268,7 @@ public class PlayerTests : GameTest
         Assert.Equal(up, Vel.y, 1);
     }
 
-    // ---- P5 carrying, pushing, ropes ----
+    // ---- carrying, pushing, ropes ----
 
     static GameObject Prop(string name, Vector3 pos, bool trigger)
     {
@@ -339,7 +339,7 @@ public class PlayerTests : GameTest
         Assert.Equal(rope.transform.position, rope.GetComponent<LineRenderer>().GetPosition(0));
     }
 
-    // ---- P6 jump pads, bouncy ground ----
+    // ---- jump pads, bouncy ground ----
 
     [Fact]
     public void JumpPadLaunchesTheBearAndBouncyGroundReflectsAFastFall()
@@ -385,7 +385,7 @@ public class PlayerTests : GameTest
         Assert.Equal(0f, Thing("Untagged").velocity.y, 1);
     }
 
-    // ---- P7 camera ----
+    // ---- camera ----
 
     [Fact]
     public void CameraFollowsTheBearTurnsWithADragAndCentersOnTheButton()
@@ -476,7 +476,7 @@ public class PlayerTests : GameTest
         Assert.True(Vector3.Dot(T.GetChild(0).GetChild(5).forward, new Vector3(2, 0.57f, 2).normalized) > 0.99f);
     }
 
-    // ---- P8 vehicles ----
+    // ---- vehicles ----
 
     static VehicleController Kart()
     {
@@ -542,7 +542,7 @@ public class PlayerTests : GameTest
         Assert.Equal(cause == "Roof", P.IsKnocked());
     }
 
-    // ---- P9 touch controls ----
+    // ---- touch controls ----
 
     [Fact]
     public void JoystickDragRunsTheBearAndTheJumpButtonJumps()
@@ -597,7 +597,7 @@ public class PlayerTests : GameTest
         Assert.False(hint.transform.GetChild(0).gameObject.activeSelf);
     }
 
-    // ---- P10 looks ----
+    // ---- looks ----
 
     [Fact]
     public void EquippedCosmeticsDressBearAndShickaAtLevelStart()

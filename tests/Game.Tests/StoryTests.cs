@@ -1,4 +1,4 @@
-// S1-S5. The hive (not in the host) and small levels are own scenes on the host's gameplay rig.
+// Cinematics, the intro, teleports and the ending. The hive (not in the host) and small levels are own scenes on the host's gameplay rig.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -83,7 +83,7 @@ public class StoryTests : GameTest
     });
 
     [Fact]
-    public void S1_QueueTypesTextsAdvancesOnTapsThenOpensDonation()
+    public void QueueTypesTextsAdvancesOnTapsThenOpensDonation()
     {
         Load("hub");
         EngineHost.Step(5);
@@ -106,7 +106,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S1_TapRulesAndCameraRestore()
+    public void TapRulesAndCameraRestore()
     {
         Load("hub");
         EngineHost.Step(5);
@@ -126,7 +126,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S1_CapitalusTalkOpensTheShop()
+    public void CapitalusTalkOpensTheShop()
     {
         Load("hub");
         Walk("Capitalus Talk");
@@ -139,7 +139,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S2_TutorialEndZonePlaysOnceThenFlyOver()
+    public void TutorialEndZonePlaysOnceThenFlyOver()
     {
         Load("hub");
         SaveManager.GetCurrentSave().tutorial = true;
@@ -156,7 +156,7 @@ public class StoryTests : GameTest
     [InlineData("level_1", "played")]
     [InlineData("level_1", "door")]
     [InlineData("hive", "respawn")]
-    public void S2_ZonesRemoveThemselvesAtStart(string scene, string why)
+    public void ZonesRemoveThemselvesAtStart(string scene, string why)
     {
         if (why == "played") CinematicTrigger.alreadyPlayed.Add("Zone");
         SaveManager.GetCurrentSave().coinDoors[0] = true;
@@ -167,7 +167,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S2_FastRestartedIntroZoneDrops60()
+    public void FastRestartedIntroZoneDrops60()
     {
         GameManager.levelRestarted = true;
         Own("level_1", () => Kit.Add<CinematicTrigger>("Zone", c => { c.cinematics = new[] { Shot("intro_1", 0) }; c.isIntro = true; c.newPlayerPosition = new Vector3(0, 70, 0); c.newPlayerAngle = 90; }));
@@ -179,7 +179,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S2_ShickaTipsOnlyForPlayerWhileOn()
+    public void ShickaTipsOnlyForPlayerWhileOn()
     {
         Own("level_1", () => Kit.Add<ShickaTipTrigger>("Tip", t => t.text = "intro_5"));
         GameObject tip = Find("Tip");
@@ -194,7 +194,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S3_IntroTypesTextsAdvancesByTapsSkipsToHub()
+    public void IntroTypesTextsAdvancesByTapsSkipsToHub()
     {
         Load("intro");
         var intro = One<IntroCamera>();
@@ -213,7 +213,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S3_TapAfterLastSceneLoadsHubASecondLater()
+    public void TapAfterLastSceneLoadsHubASecondLater()
     {
         Load("intro");
         Set(One<IntroCamera>(), "currentScene", (byte)3);
@@ -228,7 +228,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S4_ReplayTeleportWipesMovesAndAsks()
+    public void ReplayTeleportWipesMovesAndAsks()
     {
         Load("hub");
         Walk("Intro Teleport");
@@ -251,7 +251,7 @@ public class StoryTests : GameTest
     [InlineData("LoadQueenRoom")]
     [InlineData("StartShicka")]
     [InlineData("EndCredits")]
-    public void S4_CoveredScreenRunsTheAction(string action)
+    public void CoveredScreenRunsTheAction(string action)
     {
         Hive(() =>
         {
@@ -281,7 +281,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S4_RelativeOffsetsTurnWithTheVolume()
+    public void RelativeOffsetsTurnWithTheVolume()
     {
         Own("level_1", () =>
         {
@@ -293,7 +293,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S5_BearsFallEndsFightThenEndingCreditsTitle()
+    public void BearsFallEndsFightThenEndingCreditsTitle()
     {
         SaveManager.speedrunSave = true;
         HiveBossCinematic.respawnPoint = 2;
@@ -315,7 +315,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S5_Phase1EndPlaysRigThenShicka()
+    public void Phase1EndPlaysRigThenShicka()
     {
         Hive();
         var hive = One<HiveBossCinematic>();
@@ -332,7 +332,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S5_RespawnPoint1ReopensQueensRoom()
+    public void RespawnPoint1ReopensQueensRoom()
     {
         HiveBossCinematic.respawnPoint = 1;
         Hive();
@@ -341,7 +341,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S5_ShickaPhaseBeesPlatformsThenBear()
+    public void ShickaPhaseBeesPlatformsThenBear()
     {
         HiveBossCinematic.respawnPoint = 2;
         Hive();
@@ -364,7 +364,7 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void S5_BearHitsShickaPushesDeathIsGameOver()
+    public void BearHitsShickaPushesDeathIsGameOver()
     {
         HiveBossCinematic.respawnPoint = 2;
         Hive();
