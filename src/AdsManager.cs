@@ -379,30 +379,30 @@ public partial class AdsManager : MonoBehaviour
             {
                 if (i == 0)
                 {
-                    mailbox[i] =Instantiate(GameObject.Find("mailbox")) as GameObject;
+                    mailbox[i] =Instantiate(GameObject.Find("mailbox"));
                     mailbox[i].transform.position = new Vector3(23.7f, 0.3f, -27);
                     mailbox[i].transform.localScale = new Vector3(6, 2, 1);
                     mailbox[i].transform.rotation = Quaternion.Euler(0, -60, 0);
                 } else if (i == 1)
                 {
-                    mailbox[i] = Instantiate(GameObject.Find("mailbox")) as GameObject;
+                    mailbox[i] = Instantiate(GameObject.Find("mailbox"));
                     mailbox[i].transform.position = new Vector3(-34.1f, 1, 60.8f);
                     mailbox[i].transform.localScale = new Vector3(6.2f, 2.5f, 1);
                     mailbox[i].transform.rotation = Quaternion.Euler(0, 0, 0);
                 } else if(i == 2) {
-                    mailbox[i] = Instantiate(GameObject.Find("mailbox")) as GameObject;
+                    mailbox[i] = Instantiate(GameObject.Find("mailbox"));
                     mailbox[i].transform.position = new Vector3(-10.3f, 10.1f, -81.4f);
                     mailbox[i].transform.localScale = new Vector3(6, 2.2f, 1);
                     mailbox[i].transform.rotation = Quaternion.Euler(0, -40, 0);
                 }
                 else if (i == 3) {
-                    mailbox[i] = Instantiate(GameObject.Find("mailbox")) as GameObject;
+                    mailbox[i] = Instantiate(GameObject.Find("mailbox"));
                     mailbox[i].transform.position = new Vector3(-101f, 1.3f, 29.3f);
                     mailbox[i].transform.localScale = new Vector3(10, 2.2f, 1);
                     mailbox[i].transform.rotation = Quaternion.Euler(0, -90, 0);
                 }
                 else if (i == 4) {
-                    mailbox[i] = Instantiate(GameObject.Find("mailbox")) as GameObject;
+                    mailbox[i] = Instantiate(GameObject.Find("mailbox"));
                     mailbox[i].transform.position = new Vector3(-9.6f, 1.12f, 105.8f);
                     mailbox[i].transform.localScale = new Vector3(8, 2, 0.8f);
                     mailbox[i].transform.rotation = Quaternion.Euler(0, 3,0);

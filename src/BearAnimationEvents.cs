@@ -30,7 +30,7 @@ public class BearAnimationEvents : MonoBehaviour
 
 			GameObject newFootstep = Instantiate(footstepPrefab,
 				hitResult.point + transform.rotation * new Vector3(0, .03f, .12f),
-				Quaternion.LookRotation(hitResult.normal, transform.forward)) as GameObject;
+				Quaternion.LookRotation(hitResult.normal, transform.forward));
 
 			// Parented only to non-static-batched meshes, so the print moves with them.
 			if (hitResult.transform.GetComponent<MeshRenderer>() != null

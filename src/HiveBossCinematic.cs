@@ -211,7 +211,7 @@ public class HiveBossCinematic : MonoBehaviour {
         Transform credits = GameObject.Find("Credits/Text").transform;
         // Scrolls the text at 1.2 world units per second until its local y reaches 52.5.
         while (credits.localPosition.y < 52.5f) {
-            credits.transform.position += new Vector3(0, Time.deltaTime * 1.2f, 0);
+            credits.position += new Vector3(0, Time.deltaTime * 1.2f, 0);
             // Wraps the player vertically between about -2 and 12 by 13 units and pins z to 0, so
             // the player stays in view during the credits.
             if (PlayerController.t.position.y > 12) {

@@ -249,8 +249,8 @@ public class HubManager : MonoBehaviour
 		// fly-over below.
 		CinematicManager.instance.StartCinematic(new Cinematic(string.Empty, Vector3.zero, Vector3.zero, CameraController.CameraMode.Wait, 8, string.Empty, 100));
 		transform.Find("Logo").gameObject.SetActive(true);
-		PlayerController.t.transform.position = new Vector3(30, 15, -14.5f);
-		PlayerController.t.transform.eulerAngles = new Vector3(0, -90, 0);
+		PlayerController.t.position = new Vector3(30, 15, -14.5f);
+		PlayerController.t.eulerAngles = new Vector3(0, -90, 0);
 		StartCoroutine(IntroCinematic());
 	}
 

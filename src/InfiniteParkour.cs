@@ -50,7 +50,7 @@ public class InfiniteParkour : MonoBehaviour
         // difficulty / 15 is integer division, so the index steps once per 15 platforms: 0 at the
         // start, 1 after the first section (0.5, a coin every second platform), and it clamps at 4
         // (3 coins per platform) from difficulty 60 on.
-        float coinChance = coinAmounts[Mathf.Clamp(Mathf.RoundToInt(difficulty / 15), 0, coinAmounts.Length - 1)];
+        float coinChance = coinAmounts[Mathf.Clamp(difficulty / 15, 0, coinAmounts.Length - 1)];
         float maxX = -1000;
         float minX = 1000;
         float maxY = 0;

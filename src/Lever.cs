@@ -58,7 +58,7 @@ public class Lever : MonoBehaviour {
     private IEnumerator MovePiece(byte childIndex, float target)
     {
         float endTime = Time.time + 0.5f;
-        Transform piece = GameObject.Find("Puzzle Plane").transform.GetChild(childIndex).transform;
+        Transform piece = GameObject.Find("Puzzle Plane").transform.GetChild(childIndex);
         Vector3 localPos = piece.localPosition;
         while (endTime > Time.time)
         {

@@ -214,7 +214,7 @@ public class PlayerController : MonoBehaviour
             // above 100); a slower dive into a wall just ends the dive instead of bouncing back.
             bool canAttack = FlatDir().sqrMagnitude > 10 * 10;
 
-            if (Physics.Raycast(transform.position, transform.forward, 2, (int)groundCheckLayers, QueryTriggerInteraction.Ignore))
+            if (Physics.Raycast(transform.position, transform.forward, 2, groundCheckLayers, QueryTriggerInteraction.Ignore))
             {
                 if (canAttack)
                 {
@@ -262,7 +262,7 @@ public class PlayerController : MonoBehaviour
         else
         {
             var nextPos = body.position + new Vector3(dir.x * Time.fixedDeltaTime, 0, dir.z * Time.fixedDeltaTime);
-            if (!Physics.Linecast(body.position, nextPos, (int)groundCheckLayers, QueryTriggerInteraction.Ignore)) body.MovePosition(nextPos);
+            if (!Physics.Linecast(body.position, nextPos, groundCheckLayers, QueryTriggerInteraction.Ignore)) body.MovePosition(nextPos);
         }
 
         if (playerState == PlayerState.Swimming || playerState == PlayerState.Underwater) body.velocity += new Vector3(waterMovement.x, 0, waterMovement.y);
@@ -348,7 +348,7 @@ public class PlayerController : MonoBehaviour
         // A dive starts only when nothing solid lies within 3 units ahead; its strength is the
         // horizontal speed capped at speed, plus 4, times 1.5. At speed 9 that is (9 + 4) × 1.5 =
         // 19.5.
-        if (!isDiving && TouchButton.attack && canAttack && !isKnocked && grabbedObject == null && !Physics.Raycast(transform.position, transform.forward, out hit, 3, (int)groundCheckLayers, QueryTriggerInteraction.Ignore))
+        if (!isDiving && TouchButton.attack && canAttack && !isKnocked && grabbedObject == null && !Physics.Raycast(transform.position, transform.forward, out hit, 3, groundCheckLayers, QueryTriggerInteraction.Ignore))
         {
             isDiving = true;
             anim.SetBool("diving", true); anim.SetBool("jumpPad", false);
@@ -366,13 +366,13 @@ public class PlayerController : MonoBehaviour
         // Ledge grab needs falling, a walkable top (dot above 0.5) about half a unit ahead, at or
         // below chest height, no moving platform (layer 9), no rigidbody and a clear path at head
         // height; the second raycast then confirms a wall face to hang on.
-        if (!grabLedge && yVelocity < Mathf.Epsilon && Physics.Raycast(transform.position + transform.forward * 0.5f + Vector3.up * 0.8f, Vector3.down, out hit, 0.6f, (int)groundCheckLayers, QueryTriggerInteraction.Ignore) &&
+        if (!grabLedge && yVelocity < Mathf.Epsilon && Physics.Raycast(transform.position + transform.forward * 0.5f + Vector3.up * 0.8f, Vector3.down, out hit, 0.6f, groundCheckLayers, QueryTriggerInteraction.Ignore) &&
         Vector3.Dot(hit.normal, Vector3.up) > 0.5f && hit.transform.gameObject.layer != 9 && hit.transform.GetComponent<Rigidbody>() == null && grabbedObject == null && !isDiving && !longJumping && !isKnocked &&
-        !Physics.Raycast(transform.position + Vector3.up, transform.forward, 0.6f, (int)groundCheckLayers, QueryTriggerInteraction.Ignore))
+        !Physics.Raycast(transform.position + Vector3.up, transform.forward, 0.6f, groundCheckLayers, QueryTriggerInteraction.Ignore))
         {
             // Hanging position is 0.3 below the ledge top, facing the wall normal.
             Vector3 pos = new Vector3(transform.position.x, hit.point.y - 0.3f, transform.position.z);
-            if (Physics.Raycast(pos, transform.forward, out hit, 1, (int)groundCheckLayers, QueryTriggerInteraction.Ignore))
+            if (Physics.Raycast(pos, transform.forward, out hit, 1, groundCheckLayers, QueryTriggerInteraction.Ignore))
             {
                 GrabLedge(true);
                 transform.position = pos;
@@ -387,7 +387,7 @@ public class PlayerController : MonoBehaviour
             // Falling speed is capped at 40.
             if (yVelocity > -40) yVelocity -= gravity * Time.deltaTime;
         }
-        else if (!Physics.Raycast(transform.position, transform.forward, 1, (int)groundCheckLayers, QueryTriggerInteraction.Ignore)) GrabLedge(false);
+        else if (!Physics.Raycast(transform.position, transform.forward, 1, groundCheckLayers, QueryTriggerInteraction.Ignore)) GrabLedge(false);
     }
 
     private void DoubleJump()
@@ -455,7 +455,7 @@ public class PlayerController : MonoBehaviour
 
         // Swimming jumps need a still stick or a wall close ahead, so players leap out of the
         // water onto edges.
-        if (TouchButton.jump && (Joystick.input == Vector2.zero || Physics.Raycast(transform.position, transform.forward, 1, (int)groundCheckLayers, QueryTriggerInteraction.Ignore)))
+        if (TouchButton.jump && (Joystick.input == Vector2.zero || Physics.Raycast(transform.position, transform.forward, 1, groundCheckLayers, QueryTriggerInteraction.Ignore)))
         {
             yVelocity = jumpForce; anim.SetInteger("jump", 1);
             doubleJumped = false;
@@ -582,7 +582,7 @@ public class PlayerController : MonoBehaviour
         // Assignment inside the condition: isGrounded is true only when not rising (yVelocity
         // below 0.05), the sphere cast hits, and the surface is at most 60 degrees from flat (dot
         // above 0.5).
-        if (isGrounded = yVelocity < 0.05f && Physics.SphereCast(transform.position, groundCheckRadius, Vector3.down, out hit, groundCheckDistance, (int)groundCheckLayers, QueryTriggerInteraction.Ignore) && Vector3.Dot(hit.normal, Vector3.up) > 0.5f)
+        if (isGrounded = yVelocity < 0.05f && Physics.SphereCast(transform.position, groundCheckRadius, Vector3.down, out hit, groundCheckDistance, groundCheckLayers, QueryTriggerInteraction.Ignore) && Vector3.Dot(hit.normal, Vector3.up) > 0.5f)
         {
             // Layer 9 ground acts as a moving platform: the player is parented to it so it carries
             // them, and FixedUpdate then moves by MovePosition instead of velocity.
@@ -630,7 +630,7 @@ public class PlayerController : MonoBehaviour
     void StickToGround()
     {
         RaycastHit hit = new RaycastHit();
-        if (Physics.SphereCast(transform.position, groundCheckRadius, Vector3.down, out hit, stickDistance, (int)groundCheckLayers, QueryTriggerInteraction.Ignore))
+        if (Physics.SphereCast(transform.position, groundCheckRadius, Vector3.down, out hit, stickDistance, groundCheckLayers, QueryTriggerInteraction.Ignore))
         {
             // Snaps the body so the sphere cast distance equals 0.53, just beyond
             // groundCheckDistance (0.532), so the next GroundCheck keeps finding the ground on
@@ -1005,7 +1005,7 @@ public class PlayerController : MonoBehaviour
         anim.SetBool("climbing", false);
 
         doubleJumped = false; canAttack = true; yVelocity = 0;
-        if (!Physics.Raycast(transform.position, transform.forward, 0.6f, (int)groundCheckLayers, QueryTriggerInteraction.Ignore)) SetDash((transform.forward + Vector3.up) * 3);
+        if (!Physics.Raycast(transform.position, transform.forward, 0.6f, groundCheckLayers, QueryTriggerInteraction.Ignore)) SetDash((transform.forward + Vector3.up) * 3);
 
         if (climbSurface != null)
         {

@@ -15,7 +15,7 @@ public class SpawnPuzzleBall : MonoBehaviour
             if (lastBall != null)
                 Destroy(lastBall);
             // Only one ball exists at a time. Entering the trigger again replaces the old one.
-            lastBall = (GameObject)Instantiate(ball);
+            lastBall = Instantiate(ball);
         }
     }
 

@@ -85,7 +85,7 @@ public class StudioManager : MonoBehaviour
 				}
 				// The content height is worked out again every frame, so items added after the
 				// first build also scroll.
-				viewport.GetChild(i).GetComponent<RectTransform>().sizeDelta = new Vector2(0f, (float)(Mathf.CeilToInt(viewport.GetChild(i).childCount / 3f) * 180));
+				viewport.GetChild(i).GetComponent<RectTransform>().sizeDelta = new Vector2(0f, Mathf.CeilToInt(viewport.GetChild(i).childCount / 3f) * 180);
 			}
 		}
 	}
@@ -195,7 +195,7 @@ public class StudioManager : MonoBehaviour
 			GameObject item = Object.Instantiate<GameObject>(template, viewport.GetChild(tab));
 			// Lays items out three per row, 180 units apart. The template is child 0, so the first
 			// copy (childCount 1) lands at (0, -80), the third at (-180, -260) on the second row.
-			item.GetComponent<RectTransform>().anchoredPosition = new Vector2((float)(-180 + 180 * (childCount % 3)), (float)(-80 - childCount / 3 * 180));
+			item.GetComponent<RectTransform>().anchoredPosition = new Vector2(-180 + 180 * (childCount % 3), -80 - childCount / 3 * 180);
 			// The name is the index into cosmeticList, and UnlockItem finds the grid entry by this
 			// name later, so it must stay unique per tab.
 			item.name = i.ToString();
@@ -226,7 +226,7 @@ public class StudioManager : MonoBehaviour
 		{
 			// The content height holds one 180-unit row per three children, rounded up. For
 			// example 7 children give 3 rows, so 540.
-			viewport.GetChild(j).GetComponent<RectTransform>().sizeDelta = new Vector2(0f, (float)(Mathf.CeilToInt(viewport.GetChild(j).childCount / 3f) * 180));
+			viewport.GetChild(j).GetComponent<RectTransform>().sizeDelta = new Vector2(0f, Mathf.CeilToInt(viewport.GetChild(j).childCount / 3f) * 180);
 			// Child 0 of each tab is the template that was cloned above. It is reused as the
 			// "default" entry, which clears the slot with id -1.
 			GameObject defaultItem = viewport.GetChild(j).GetChild(0).gameObject;
@@ -470,7 +470,7 @@ public class StudioManager : MonoBehaviour
 			// Only the chosen tab's content is shown. Its header sits at 0 and the others are
 			// offset by 10.
 			viewport.GetChild(i).gameObject.SetActive(i == tab);
-			tabSelection.GetChild(i).GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, (float)((i != tab) ? 10 : 0));
+			tabSelection.GetChild(i).GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, (i != tab) ? 10 : 0);
 		}
 		// The scroll view is pointed at the shown tab's content so scrolling moves the right list.
 		this.studioUI.Find("Main/Panel").GetComponent<ScrollRect>().content = viewport.GetChild(tab).GetComponent<RectTransform>();

@@ -72,9 +72,9 @@ public class YetiBoss : MonoBehaviour
 		if (activated && !paused)
 		{
 			// control snow ball
-			if (currentAttack == 1 && snowBallTarget.transform.parent != null)
+			if (currentAttack == 1 && snowBallTarget.parent != null)
 			{
-				snowBallTarget.transform.position = transform.GetChild(0).Find("hand_r").position;
+				snowBallTarget.position = transform.GetChild(0).Find("hand_r").position;
 
 				Vector3 target = PlayerController.t.position - transform.position;
 				float angle = Mathf.Atan2(target.x, target.z) * Mathf.Rad2Deg;
@@ -254,14 +254,14 @@ public class YetiBoss : MonoBehaviour
 	{
 		float endTime = Time.time + 2;
 
-		snowBallTarget.transform.parent = null;
+		snowBallTarget.parent = null;
 
 		snowBallTarget.LookAt(PlayerController.t.position);
 		// The snowball flies 40 units per second for 2 seconds (80 units) and then goes back to
 		// the boss model.
 		while (Time.time < endTime)
 		{
-			snowBallTarget.transform.Translate(Vector3.forward * Time.deltaTime * (40));
+			snowBallTarget.Translate(Vector3.forward * Time.deltaTime * (40));
 			yield return new WaitForEndOfFrame();
 		}
 
@@ -324,7 +324,7 @@ public class YetiBoss : MonoBehaviour
 		paused = false;
 		transform.GetChild(0).GetChild(0).GetComponent<Renderer>().sharedMaterial.color = Color.white;
 
-		snowBallTarget.transform.position = transform.position + Vector3.down * 10;
+		snowBallTarget.position = transform.position + Vector3.down * 10;
 
 		// Keeps at least two attacks before a stun after a cinematic resumes the fight.
 		if (nextStun <= 1)
