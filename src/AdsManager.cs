@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
-using proto = RALRARIO.Ads.Common;
-using mshClient = RALRARIO.ChannelSDK.Common.ChannelClient;
+using RALRARIO.Ads.Common;
+using RALRARIO.ChannelSDK.Common;
 public partial class AdsManager : MonoBehaviour
 {
     static string gameID = "YOUR_GAME_ID";     //游戏ID
@@ -16,20 +16,20 @@ public partial class AdsManager : MonoBehaviour
     public bool isMailBox;
     private GameObject[] mailbox;
     public int SetUnlockNum;
-    public mshClient channelController;
+    public ChannelClient channelController;
 
     /* RALRARIO */
     public float bannerTime;
     public float interstitialTime;
-    public proto.ChannelAdsClient bannerAD;
-    public proto.ChannelAdsClient interstitialNativeAD;
-    public proto.ChannelAdsClient interstitialvideo;
-    public proto.ChannelAdsClient rewardvideoAD;
+    public ChannelAdsClient bannerAD;
+    public ChannelAdsClient interstitialNativeAD;
+    public ChannelAdsClient interstitialvideo;
+    public ChannelAdsClient rewardvideoAD;
     public string isCanAttack;
     public int rewardNum;
     public bool closeSplash;
     /* RALRARIO */
-    public proto.ChannelAdsClient interstitialAD;
+    public ChannelAdsClient interstitialAD;
     public int isDisplayNum;
     public int isDisplayNum1;
     public int isDisplayNum2;
@@ -38,7 +38,7 @@ public partial class AdsManager : MonoBehaviour
     public int isDisplayNum5;
     public int isDisplayNum6;
     /* RALRARIO */
-    public proto.ChannelAdsClient iconAD;
+    public ChannelAdsClient iconAD;
     /* RALRARIO */
 
     void Awake()
@@ -51,7 +51,7 @@ public partial class AdsManager : MonoBehaviour
 
             HttpRequestControlls();
 
-            channelController = new mshClient();
+            channelController = new ChannelClient();
 
             /* RALRARIO */
             channelController.startWKP();
@@ -430,22 +430,22 @@ public partial class AdsManager : MonoBehaviour
     /// </summary>
     public void InitSDK()
     {
-        bannerAD = new proto.ChannelAdsClient();
+        bannerAD = new ChannelAdsClient();
         bannerAD.CreateChannelAds(new object[] { "1", "BANNER_AD_ID" });
 
-        iconAD = new proto.ChannelAdsClient();
+        iconAD = new ChannelAdsClient();
         iconAD.CreateChannelAds(new object[] { "5", "ICON_AD_ID" });
 
-        interstitialAD = new proto.ChannelAdsClient();
+        interstitialAD = new ChannelAdsClient();
         interstitialAD.CreateChannelAds(new object[] { "2", "INTERSTITIAL_AD_ID" });
 
-        interstitialNativeAD = new proto.ChannelAdsClient();
+        interstitialNativeAD = new ChannelAdsClient();
         interstitialNativeAD.CreateChannelAds(new object[] { "6", "INTERSTITIAL_NATIVE_AD_ID" });
 
-        interstitialvideo = new proto.ChannelAdsClient();
+        interstitialvideo = new ChannelAdsClient();
         interstitialvideo.CreateChannelAds(new object[] { "4", "INTERSTITIAL_VIDEO_AD_ID" });
 
-        rewardvideoAD = new proto.ChannelAdsClient();
+        rewardvideoAD = new ChannelAdsClient();
         rewardvideoAD.CreateChannelAds(new object[] { "3", "REWARD_VIDEO_AD_ID" });
         // This handler only logs; no reward is given on a plain close.
         rewardvideoAD.OnAdClosed += (sender, args) =>
