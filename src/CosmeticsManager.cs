@@ -85,20 +85,20 @@ public static class CosmeticsManager
 	public static int GetRandomID()
 	{
 		int index = -1;
-		int rarity = 0;
+		Cosmetic.Rarity rarity = Cosmetic.Rarity.Common;
 		int roll = UnityEngine.Random.Range(0, 101);
 		if (roll > 95)
 		{
-			rarity = 2;
+			rarity = Cosmetic.Rarity.Epic;
 		}
 		else if (roll > 70)
 		{
-			rarity = 1;
+			rarity = Cosmetic.Rarity.Rare;
 		}
 		while (index == -1)
 		{
 			int candidate = UnityEngine.Random.Range(0, cosmeticList.Count);
-			if ((int)cosmeticList[candidate].rarity == rarity)
+			if (cosmeticList[candidate].rarity == rarity)
 			{
 				index = candidate;
 			}

@@ -117,7 +117,7 @@ public class HubManager : MonoBehaviour
 
 		// Each trophy is offset by half a step, so eight bears at PI/8 fill a half circle of
 		// radius 3, the first at PI/16.
-		float trophyRowAngle = Mathf.PI / 8f;
+		float trophyRowAngle = Mathf.PI / bearCount;
 		for (int i = 0; i < trophies.Length; i++)
 		{
 			for (int j = 0; j < bearCount; j++)

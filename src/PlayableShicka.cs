@@ -69,7 +69,7 @@ public class PlayableShicka : MonoBehaviour
             {
                 // Converts radians to degrees. The negated components make yaw 0 correspond to
                 // moving toward -z.
-                var angle = Mathf.Atan2(-velocity.x, -velocity.z) * 57.29578f;
+                var angle = Mathf.Atan2(-velocity.x, -velocity.z) * Mathf.Rad2Deg;
                 transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(0f, angle, 0f), Time.deltaTime * 600);
             }
 

@@ -68,7 +68,7 @@ public class StudioManager : MonoBehaviour
 			camInertia = Vector2.Lerp(camInertia, Vector2.zero, Time.deltaTime * 4f);
 			// The look target sits one unit from this object on a circle set by the yaw.
 			// OnDrawGizmosSelected draws the same point.
-			Vector3 lookTarget = transform.position + new Vector3(0f - FastMath.Cos(camAngle.x * (Mathf.PI / 180f)), 0f, FastMath.Sin(camAngle.x * (Mathf.PI / 180f)));
+			Vector3 lookTarget = transform.position + new Vector3(0f - FastMath.Cos(camAngle.x * Mathf.Deg2Rad), 0f, FastMath.Sin(camAngle.x * Mathf.Deg2Rad));
 			Camera.main.transform.position = lookTarget + Quaternion.Euler(camAngle.y, camAngle.x, 0f) * Vector3.forward * 3f;
 			Camera.main.transform.LookAt(lookTarget);
 			Transform viewport = this.studioUI.Find("Main/Panel/Viewport");
@@ -519,6 +519,6 @@ public class StudioManager : MonoBehaviour
 	private void OnDrawGizmosSelected()
 	{
 		Gizmos.color = Color.red;
-		Gizmos.DrawCube(transform.position + new Vector3(0f - FastMath.Cos(camAngle.x * (Mathf.PI / 180f)), 0f, FastMath.Sin(camAngle.x * (Mathf.PI / 180f))), Vector3.one * 0.2f);
+		Gizmos.DrawCube(transform.position + new Vector3(0f - FastMath.Cos(camAngle.x * Mathf.Deg2Rad), 0f, FastMath.Sin(camAngle.x * Mathf.Deg2Rad)), Vector3.one * 0.2f);
 	}
 }
