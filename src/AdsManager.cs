@@ -277,8 +277,7 @@ public partial class AdsManager : MonoBehaviour
         // Appends to the current label text, so a second call appends the doubled total again.
         // Example: coinCount 15 gives "... (x2 = 30 金币)".
         Text t = GameObject.Find("Collected Coins").GetComponent<Text>();
-        string s = t.text;
-        t.text = s + " (x2 = " + GameManager.coinCount * 2 + " 金币)";
+        t.text = t.text + " (x2 = " + GameManager.coinCount * 2 + " 金币)";
         Debug.Log("组件AdsManager-------RewardDoubleCoins()="+ t.text);
         // These paths only find active objects, so the End Game buttons must be active or this
         // throws.

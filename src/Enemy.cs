@@ -135,8 +135,7 @@ public class Enemy : MonoBehaviour {
     IEnumerator ThrowProjectile() {
         while (!dead) {
             if (lastActive) {
-                Vector3 rot = (PlayerController.t.position - transform.position);
-                Instantiate(projectile, transform.position + Vector3.up, Quaternion.LookRotation(rot));
+                Instantiate(projectile, transform.position + Vector3.up, Quaternion.LookRotation(PlayerController.t.position - transform.position));
                 anim.SetTrigger("throw");
             }
             
@@ -146,9 +145,7 @@ public class Enemy : MonoBehaviour {
     }
 
     void GroundCheck() {
-        RaycastHit hit = new RaycastHit();
-
-        isGrounded = Physics.Raycast(transform.position, Vector3.down, out hit, groundCheckDistance, groundCheckLayers, QueryTriggerInteraction.Ignore);
+        isGrounded = Physics.Raycast(transform.position, Vector3.down, out _, groundCheckDistance, groundCheckLayers, QueryTriggerInteraction.Ignore);
     }
 
     public void HitByPlayer() {

@@ -25,9 +25,8 @@ public class SpawnPuzzleBall : MonoBehaviour
         {
             // Extra downward force on top of normal gravity.
             lastBall.GetComponent<Rigidbody>().AddForce(Vector3.down * 100);
-            Vector3 speed = lastBall.transform.position;
             // The ball is removed once it drops below y = 0.
-            if (speed.y < 0) Destroy(lastBall);
+            if (lastBall.transform.position.y < 0) Destroy(lastBall);
             if (!keyCollected)
             {
                 // The squared distance is under 2, so the ball is about 1.41 units or less from
