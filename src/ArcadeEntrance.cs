@@ -35,20 +35,20 @@ public class ArcadeEntrance : MonoBehaviour
 				Debug.Log("组件ArcadeEntrance-------OnTriggerEnter(Arcade)");
 				{
 					// Relabels any child Text reading exactly "Go". Other texts are only logged.
-					Transform[] ts = GameObject.Find("Hub UI").transform.Find("Arcade").gameObject.GetComponentsInChildren<Transform>();
-					for (int i = 0; i < ts.Length; i++)
+					Transform[] childs = GameObject.Find("Hub UI").transform.Find("Arcade").gameObject.GetComponentsInChildren<Transform>();
+					for (int i = 0; i < childs.Length; i++)
 					{
-						Text t = ts[i].GetComponent<Text>();
-						if (t != null)
+						Text txt = childs[i].GetComponent<Text>();
+						if (txt != null)
 						{
-							if (t.text == "Go")
-								t.text = "开始!";
+							if (txt.text == "Go")
+								txt.text = "开始!";
 
-							Debug.Log("组件:" + ts[i].name + "---" + ts[i].GetComponent<Text>().text);
+							Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
 						}
 						else
 						{
-							Debug.Log("组件:" + ts[i].name);
+							Debug.Log("组件:" + childs[i].name);
 						}
 					}
 				}

@@ -46,26 +46,26 @@ public class BearCage : MonoBehaviour
             Transform endGameUI = GameObject.Find("GameManager/Canvas/End Game").transform;
             endGameUI.gameObject.SetActive(true);
             //获取它源gameobject所有component
-            Transform[] textList = endGameUI.gameObject.GetComponentsInChildren<Transform>();
+            Transform[] childs = endGameUI.gameObject.GetComponentsInChildren<Transform>();
             Debug.Log("组件BearCage--------OnTriggerEnter(EndGame)");
-            for (int i = 0; i < textList.Length; i++)
+            for (int i = 0; i < childs.Length; i++)
             {
-                Text textcompont = textList[i].GetComponent<Text>();
-                if (textcompont != null)
+                Text txt = childs[i].GetComponent<Text>();
+                if (txt != null)
                 {
-                    if (textcompont.text == "AUTO AIM")
+                    if (txt.text == "AUTO AIM")
                     {
-                        textcompont.text = "自动瞄准";
+                        txt.text = "自动瞄准";
                     }
-                    Debug.Log("组件:" + textList[i].name + "---" + textList[i].GetComponent<Text>().text);
+                    Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
                 }
                 else
                 {
-                    Debug.Log("组件:" + textList[i].name);
+                    Debug.Log("组件:" + childs[i].name);
                 }
-                if (textList[i].name == "Rate")
+                if (childs[i].name == "Rate")
                 {
-                    textList[i].gameObject.SetActive(false);
+                    childs[i].gameObject.SetActive(false);
                 }
             }
             endGameUI.GetChild(0).GetChild(1).GetComponent<Text>().text = LanguageManager.GetText("ui_freed") + " " + HubManager.bearNames[bearID] + " !";

@@ -36,12 +36,12 @@ public class CinematicManager : MonoBehaviour
         instance = this;
         cinematicText = cinematicUI.transform.Find("Text").GetComponent<Text>();
         Debug.Log("组件CinematicManager--------Start(cinematicText)=" + cinematicText.text);
-        Transform[] gameObjs = this.gameObject.GetComponentsInChildren<Transform>();
+        Transform[] childs = this.gameObject.GetComponentsInChildren<Transform>();
 
-        for (int i = 0; i < gameObjs.Length; i++)
+        for (int i = 0; i < childs.Length; i++)
         {
 
-            var textComponent = gameObjs[i].GetComponent<Text>();
+            var textComponent = childs[i].GetComponent<Text>();
             if (textComponent != null) {
                 // Swaps the fixed English label for its Chinese text when the scene loads.
                 if (textComponent.text == "AUTO AIM")
@@ -49,9 +49,9 @@ public class CinematicManager : MonoBehaviour
                     textComponent.text = "自动瞄准";
                 }
 
-                Debug.Log("组件:" + gameObjs[i].name + "---" + gameObjs[i].GetComponent<Text>().text);
+                Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
             } else {
-                Debug.Log("组件:" + gameObjs[i].name);
+                Debug.Log("组件:" + childs[i].name);
             }//遍历打印
             
         }
@@ -349,20 +349,20 @@ public class CinematicManager : MonoBehaviour
 
         GameObject.Find("Hub UI").transform.Find("Donation").gameObject.SetActive(true);
 
-        Transform[] gameObjs = GameObject.Find("Hub UI").transform.Find("Donation").gameObject.GetComponentsInChildren<Transform>();
+        Transform[] childs = GameObject.Find("Hub UI").transform.Find("Donation").gameObject.GetComponentsInChildren<Transform>();
 
-        for (int i = 0; i < gameObjs.Length; i++)
+        for (int i = 0; i < childs.Length; i++)
         {
-            var textComponent = gameObjs[i].GetComponent<Text>();
+            var textComponent = childs[i].GetComponent<Text>();
             if (textComponent != null) {
                 // Any text showing this price is relabelled in Chinese when the screen opens.
                 if (textComponent.text.Contains("$1.99"))
                 {
                     textComponent.text = "观看";
                 }
-                Debug.Log("组件:" + gameObjs[i].name + "---" + gameObjs[i].GetComponent<Text>().text);
+                Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
             } else {
-                Debug.Log("组件:" + gameObjs[i].name);
+                Debug.Log("组件:" + childs[i].name);
             }//遍历打印
         }
 

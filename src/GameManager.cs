@@ -49,10 +49,10 @@ public class GameManager : MonoBehaviour
     FastMath.Init();
 
     Debug.Log("组件GameManager-------Awake()");
-    Transform[] preText = base.gameObject.GetComponentsInChildren<Transform>();
-    for (int i = 0; i < preText.Length; i++)
+    Transform[] childs = base.gameObject.GetComponentsInChildren<Transform>();
+    for (int i = 0; i < childs.Length; i++)
     {
-      Text text = preText[i].GetComponent<Text>();
+      Text text = childs[i].GetComponent<Text>();
       if (text != null)
       {
         if (text.text == "AUTO AIM")
@@ -60,11 +60,11 @@ public class GameManager : MonoBehaviour
           text.text = "自动瞄准";
         }
 
-        Debug.Log("组件:" + preText[i].name + "---" + preText[i].GetComponent<Text>().text);
+        Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
       }
       else
       {
-        Debug.Log("组件:" + preText[i].name);
+        Debug.Log("组件:" + childs[i].name);
       }
     }
   }
@@ -451,10 +451,10 @@ public class GameManager : MonoBehaviour
     pauseMenu.transform.Find("Options").gameObject.SetActive(show);
     if (show)
     {
-      Transform[] preText = pauseMenu.transform.Find("Options").gameObject.GetComponentsInChildren<Transform>();
-      for (int i = 0; i < preText.Length; i++)
+      Transform[] childs = pauseMenu.transform.Find("Options").gameObject.GetComponentsInChildren<Transform>();
+      for (int i = 0; i < childs.Length; i++)
       {
-        Text text = preText[i].GetComponent<Text>();
+        Text text = childs[i].GetComponent<Text>();
         if (text != null)
         {
           if (text.text == "OK")
@@ -462,16 +462,16 @@ public class GameManager : MonoBehaviour
             text.text = "关闭";
           }
 
-          Debug.Log("组件:" + preText[i].name + "---" + preText[i].GetComponent<Text>().text);
+          Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
         }
         else
         {
-          Debug.Log("组件:" + preText[i].name);
+          Debug.Log("组件:" + childs[i].name);
         }
 
-        if (preText[i].name == "Lang")
+        if (childs[i].name == "Lang")
         {
-          preText[i].gameObject.SetActive(false);
+          childs[i].gameObject.SetActive(false);
         }
       }
     }
@@ -480,10 +480,10 @@ public class GameManager : MonoBehaviour
     if (!show)
     {
       Debug.Log("组件GameManager-------ShowOptions(Main)");
-      Transform[] preText = pauseMenu.transform.Find("Main").gameObject.GetComponentsInChildren<Transform>();
-      for (int i = 0; i < preText.Length; i++)
+      Transform[] childs = pauseMenu.transform.Find("Main").gameObject.GetComponentsInChildren<Transform>();
+      for (int i = 0; i < childs.Length; i++)
       {
-        Text text = preText[i].GetComponent<Text>();
+        Text text = childs[i].GetComponent<Text>();
         if (text != null)
         {
           if (text.text == "AUTO AIM")
@@ -491,24 +491,24 @@ public class GameManager : MonoBehaviour
             text.text = "自动瞄准";
           }
 
-          Debug.Log("组件:" + preText[i].name + "---" + preText[i].GetComponent<Text>().text);
+          Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
         }
         else
         {
-          Debug.Log("组件:" + preText[i].name);
+          Debug.Log("组件:" + childs[i].name);
         }
 
-        if (preText[i].name == "Achievements")
+        if (childs[i].name == "Achievements")
         {
-          preText[i].gameObject.SetActive(false);
+          childs[i].gameObject.SetActive(false);
         }
-        if (preText[i].name == "About button")
+        if (childs[i].name == "About button")
         {
-          preText[i].gameObject.SetActive(false);
+          childs[i].gameObject.SetActive(false);
         }
-        if (preText[i].name == "Discord")
+        if (childs[i].name == "Discord")
         {
-          preText[i].gameObject.SetActive(false);
+          childs[i].gameObject.SetActive(false);
         }
       }
     }
@@ -577,10 +577,10 @@ public class GameManager : MonoBehaviour
     pauseMenu.transform.Find(dialogName).gameObject.SetActive(show);
     if (show && dialogName == "Exit Dialog")
     {
-      Transform[] preText = pauseMenu.transform.Find("Exit Dialog").gameObject.GetComponentsInChildren<Transform>();
-      for (int i = 0; i < preText.Length; i++)
+      Transform[] childs = pauseMenu.transform.Find("Exit Dialog").gameObject.GetComponentsInChildren<Transform>();
+      for (int i = 0; i < childs.Length; i++)
       {
-        Text text = preText[i].GetComponent<Text>();
+        Text text = childs[i].GetComponent<Text>();
         if (text != null)
         {
           if (text.text == "取消")
@@ -588,21 +588,21 @@ public class GameManager : MonoBehaviour
             text.text = "关闭";
           }
 
-          Debug.Log("组件:" + preText[i].name + "---" + preText[i].GetComponent<Text>().text);
+          Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
         }
         else
         {
-          Debug.Log("组件:" + preText[i].name);
+          Debug.Log("组件:" + childs[i].name);
         }
 
-        if (preText[i].name == "Yes")
+        if (childs[i].name == "Yes")
         {
-          preText[i].gameObject.SetActive(false);
+          childs[i].gameObject.SetActive(false);
         }
-        if (preText[i].name == "Cancel")
+        if (childs[i].name == "Cancel")
         {
           // Recentres Cancel after Yes is hidden above.
-          preText[i].localPosition = new Vector3(10, -51, 0);
+          childs[i].localPosition = new Vector3(10, -51, 0);
         }
       }
     }
@@ -684,10 +684,10 @@ public class GameManager : MonoBehaviour
       );
     GameObject.Find("GameManager/Canvas/Game Over").SetActive(true);
 
-    Transform[] preText = GameObject.Find("GameManager/Canvas/Game Over").GetComponentsInChildren<Transform>();
-    for (int i = 0; i < preText.Length; i++)
+    Transform[] childs = GameObject.Find("GameManager/Canvas/Game Over").GetComponentsInChildren<Transform>();
+    for (int i = 0; i < childs.Length; i++)
     {
-      Text text = preText[i].GetComponent<Text>();
+      Text text = childs[i].GetComponent<Text>();
       if (text != null)
       {
         if (text.text == "GAME OVER")
@@ -695,11 +695,11 @@ public class GameManager : MonoBehaviour
           text.text = "游戏结束";
         }
 
-        Debug.Log("组件:" + preText[i].name + "---" + preText[i].GetComponent<Text>().text);
+        Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
       }
       else
       {
-        Debug.Log("组件:" + preText[i].name);
+        Debug.Log("组件:" + childs[i].name);
       }
     }
 

@@ -30,21 +30,21 @@ public class LaunchPlateform : MonoBehaviour
 				GameObject.Find("Hub UI").transform.Find("Hive").gameObject.SetActive(true);
 				Debug.Log("组件组件LaunchPlateform--------OnTriggerEnter(Hive)");
 
-				Transform[] ts = GameObject.Find("Hub UI").transform.Find("Hive").gameObject.GetComponentsInChildren<Transform>();
+				Transform[] childs = GameObject.Find("Hub UI").transform.Find("Hive").gameObject.GetComponentsInChildren<Transform>();
 
-				for (int i = 0; i < ts.Length; i++)
+				for (int i = 0; i < childs.Length; i++)
 				{
-					Text text0 = ts[i].GetComponent<Text>();
-					if (text0 != null)
+					Text txt = childs[i].GetComponent<Text>();
+					if (txt != null)
 					{
-						if (text0.text == "GO !")
+						if (txt.text == "GO !")
 						{
-							text0.text = "开始!";
+							txt.text = "开始!";
 						}
-						Debug.Log("组件:" + ts[i].name + "---" + ts[i].GetComponent<Text>().text);
+						Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
 					}
 					else
-						Debug.Log("组件:" + ts[i].name);
+						Debug.Log("组件:" + childs[i].name);
 				}
 			}
 			GameObject.Find("GameManager/Canvas/Player UI").SetActive(false);

@@ -24,21 +24,21 @@ public class MainMenuController : MonoBehaviour
 
 		Debug.Log("组件MainMenuController------Awake()");
 
-		Transform[] ts = GameObject.Find("Canvas").GetComponentsInChildren<Transform>();
+		Transform[] childs = GameObject.Find("Canvas").GetComponentsInChildren<Transform>();
 
-		for (int i = 0; i < ts.Length; i++)
+		for (int i = 0; i < childs.Length; i++)
 		{
-			Text text0 = ts[i].GetComponent<Text>();
-			if (text0 != null)
+			Text txt = childs[i].GetComponent<Text>();
+			if (txt != null)
 			{
-				if (text0.text == "Game made by Alex Martin. All music made by Sam Taylor.")
+				if (txt.text == "Game made by Alex Martin. All music made by Sam Taylor.")
 				{
-					text0.text = "";
+					txt.text = "";
 				}
-				Debug.Log("组件:" + ts[i].name + "---" + ts[i].GetComponent<Text>().text);
+				Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
 			}
 			else
-				Debug.Log("组件:" + ts[i].name);
+				Debug.Log("组件:" + childs[i].name);
 		}
 	}
 
@@ -72,29 +72,29 @@ public class MainMenuController : MonoBehaviour
 		GameObject.Find("Version").GetComponent<Text>().text = "";
 		Debug.Log("组件MainMenuController------Start()");
 
-		Transform[] ts = options.GetComponentsInChildren<Transform>();
+		Transform[] childs = options.GetComponentsInChildren<Transform>();
 
-		for (int i = 0; i < ts.Length; i++)
+		for (int i = 0; i < childs.Length; i++)
 		{
-			Text text0 = ts[i].GetComponent<Text>();
-			if (text0!=null)
+			Text txt = childs[i].GetComponent<Text>();
+			if (txt!=null)
             {
-				if (text0.text== "OK")
+				if (txt.text== "OK")
 				{
-					text0.text = "关闭";
+					txt.text = "关闭";
 				}
-				Debug.Log("组件:" + ts[i].name + "---" + ts[i].GetComponent<Text>().text);
+				Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
 			}
 			else
-				Debug.Log("组件:" + ts[i].name);
+				Debug.Log("组件:" + childs[i].name);
 
-			if (ts[i].name== "Lang")
+			if (childs[i].name== "Lang")
             {
-				ts[i].gameObject.SetActive(false);
+				childs[i].gameObject.SetActive(false);
 			}
-			if (ts[i].name == "Google play")
+			if (childs[i].name == "Google play")
 			{
-				ts[i].gameObject.SetActive(false);
+				childs[i].gameObject.SetActive(false);
 			}
 		}
 	}

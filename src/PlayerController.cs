@@ -1261,21 +1261,21 @@ public class PlayerController : MonoBehaviour
             Debug.Log("组件PlayerController------SetVehicle(Inputs)");
             if (inVehicle)
             {  
-                Transform[] aaa = GameManager.instance.transform.Find("Canvas/Player UI/Vehicle Inputs").gameObject.GetComponentsInChildren<Transform>();
-                for (int i = 0; i < aaa.Length; i++)
+                Transform[] childs = GameManager.instance.transform.Find("Canvas/Player UI/Vehicle Inputs").gameObject.GetComponentsInChildren<Transform>();
+                for (int i = 0; i < childs.Length; i++)
                 {
-                    Text text = aaa[i].GetComponent<Text>();
+                    Text text = childs[i].GetComponent<Text>();
                     if (text != null)
                     {
                         if(text.text == "Exit")
                         {
                             text.text = "下车";
                         }
-                        Debug.Log("组件:" + aaa[i].name + "---" + aaa[i].GetComponent<Text>().text);
+                        Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
                     }
                     else
                     {
-                        Debug.Log("组件:" + aaa[i].name);
+                        Debug.Log("组件:" + childs[i].name);
                     }
                 }
             }

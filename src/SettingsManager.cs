@@ -30,22 +30,22 @@ public class SettingsManager : MonoBehaviour
                 // Renames the auto-aim label's text at startup, then logs every child's name and
                 // any text it holds.
                 Debug.Log("组件SettingsManager--------Start()");
-                Transform[] texttr = this.gameObject.GetComponentsInChildren<Transform>();
-                for(int i = 0; i < texttr.Length; i++)
+                Transform[] childs = this.gameObject.GetComponentsInChildren<Transform>();
+                for(int i = 0; i < childs.Length; i++)
                 {
                     
-                    Text _text = texttr[i].GetComponent<Text>();
+                    Text _text = childs[i].GetComponent<Text>();
                     if(_text!=null)
                     {
                         if(_text.text == "AUTO AIM")
                         {
                             _text.text = "自动瞄准";
                         }
-                        Debug.Log("组件:" +texttr[i].name+"---"+ texttr[i].GetComponent<Text>().text);
+                        Debug.Log("组件:" +childs[i].name+"---"+ childs[i].GetComponent<Text>().text);
                     }
                 else
                 {
-                        Debug.Log("组件:" + texttr[i].name);
+                        Debug.Log("组件:" + childs[i].name);
                     }
                 }
         // The intro scene has no options panel, so it only applies saved settings and returns

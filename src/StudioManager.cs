@@ -98,37 +98,37 @@ public class StudioManager : MonoBehaviour
 			this.studioUI.gameObject.SetActive(true);
 			// Replaces the English labels with Chinese ones by matching their text. Labels that
 			// were already replaced no longer match.
-			Transform[] componentsInChildren = this.studioUI.gameObject.GetComponentsInChildren<Transform>();
-			for (int i = 0; i <= componentsInChildren.Length - 1; i++)
+			Transform[] childs = this.studioUI.gameObject.GetComponentsInChildren<Transform>();
+			for (int i = 0; i <= childs.Length - 1; i++)
 			{
-				Text component = componentsInChildren[i].GetComponent<Text>();
-				if (component != null)
+				Text txt = childs[i].GetComponent<Text>();
+				if (txt != null)
 				{
-					if (component.text == "Head")
+					if (txt.text == "Head")
 					{
-						component.text = "头部";
+						txt.text = "头部";
 					}
-					if (component.text == "Body")
+					if (txt.text == "Body")
 					{
-						component.text = "身体";
+						txt.text = "身体";
 					}
-					if (component.text == "Skin")
+					if (txt.text == "Skin")
 					{
-						component.text = "皮肤";
+						txt.text = "皮肤";
 					}
-					if (component.text == "Shicka")
+					if (txt.text == "Shicka")
 					{
-						component.text = "希卡";
+						txt.text = "希卡";
 					}
-					if (component.text.Contains("BUY LOOTBOX"))
+					if (txt.text.Contains("BUY LOOTBOX"))
 					{
-						component.text = "购买战利品盒\n75";
+						txt.text = "购买战利品盒\n75";
 					}
-					Debug.Log("组件:" + componentsInChildren[i].name + "---" + componentsInChildren[i].GetComponent<Text>().text);
+					Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
 				}
 				else
 				{
-					Debug.Log("组件:" + componentsInChildren[i].name);
+					Debug.Log("组件:" + childs[i].name);
 				}
 			}
 			this.studioUICamera.SetActive(true);
@@ -277,21 +277,21 @@ public class StudioManager : MonoBehaviour
 			}
 			this.studioUI.Find("Main").gameObject.SetActive(false);
 			this.studioUI.Find("Case Opening").gameObject.SetActive(true);
-			Transform[] componentsInChildren = this.studioUI.Find("Case Opening").gameObject.GetComponentsInChildren<Transform>();
-			for (int i = 0; i <= componentsInChildren.Length - 1; i++)
+			Transform[] childs = this.studioUI.Find("Case Opening").gameObject.GetComponentsInChildren<Transform>();
+			for (int i = 0; i <= childs.Length - 1; i++)
 			{
-				Text component = componentsInChildren[i].GetComponent<Text>();
-				if (component != null)
+				Text txt = childs[i].GetComponent<Text>();
+				if (txt != null)
 				{
-					if (component.text.Contains("<color=#FF00C8>5% Epic</color>"))
+					if (txt.text.Contains("<color=#FF00C8>5% Epic</color>"))
 					{
-						component.text = "<color=#FF00C8>试试你的运气</color>";
+						txt.text = "<color=#FF00C8>试试你的运气</color>";
 					}
-					Debug.Log("组件:" + componentsInChildren[i].name + "---" + componentsInChildren[i].GetComponent<Text>().text);
+					Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
 				}
 				else
 				{
-					Debug.Log("组件:" + componentsInChildren[i].name);
+					Debug.Log("组件:" + childs[i].name);
 				}
 			}
 			StartCoroutine(this.CaseOpening());
@@ -313,21 +313,21 @@ public class StudioManager : MonoBehaviour
 		this.studioUI.Find("Case Opening/Lootbox").gameObject.SetActive(false);
 		this.studioUI.Find("Case Opening/Win").gameObject.SetActive(true);
 		Debug.Log("组件StudioManager--------CaseOpening(Win)");
-		Transform[] componentsInChildren = this.studioUI.Find("Case Opening/Win").gameObject.GetComponentsInChildren<Transform>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Transform[] childs = this.studioUI.Find("Case Opening/Win").gameObject.GetComponentsInChildren<Transform>();
+		for (int i = 0; i < childs.Length; i++)
 		{
-			Text component = componentsInChildren[i].GetComponent<Text>();
-			if (component != null)
+			Text txt = childs[i].GetComponent<Text>();
+			if (txt != null)
 			{
-				if (component.text == "OK")
+				if (txt.text == "OK")
 				{
-					component.text = "好";
+					txt.text = "好";
 				}
-				Debug.Log("组件:" + componentsInChildren[i].name + "---" + componentsInChildren[i].GetComponent<Text>().text);
+				Debug.Log("组件:" + childs[i].name + "---" + childs[i].GetComponent<Text>().text);
 			}
 			else
 			{
-				Debug.Log("组件:" + componentsInChildren[i].name);
+				Debug.Log("组件:" + childs[i].name);
 			}
 		}
 		SetItemDisplay(this.studioUI.Find("Case Opening/Win/Item"), r);
