@@ -23,7 +23,7 @@ public class BeeBoss : MonoBehaviour
 
     [HideInInspector] public bool activated = false;
     private bool paused = false;
-    private bool isInCinmeratic = false;
+    private bool isInCinematic = false;
 
     public Cinematic[] startCinematics;
     float speed = 3.5f;
@@ -49,7 +49,7 @@ public class BeeBoss : MonoBehaviour
     private void Update()
     {
         // The fight starts on the first frame after the intro cinematic queue finishes.
-        if (isInCinmeratic && !CinematicManager.instance.isRunning)
+        if (isInCinematic && !CinematicManager.instance.isRunning)
         {
             StartBoss();
         }
@@ -95,7 +95,7 @@ public class BeeBoss : MonoBehaviour
     {
         if (!activated && other.CompareTag("Player"))
         {
-            isInCinmeratic = true;
+            isInCinematic = true;
             PlayerController.instance.StopVelocity();
             target.position = new Vector3(250f, 0f, 0f);
             GameManager.instance.SwitchMusic(0);
@@ -117,7 +117,7 @@ public class BeeBoss : MonoBehaviour
     private void StartBoss()
     {
         Debug.Log("组件BeeBoss--------StartBoss()");
-        isInCinmeratic = false;
+        isInCinematic = false;
         activated = true;
         GameManager.instance.SwitchMusic(2);
         Camera.main.GetComponent<CameraController>().focusTarget = focusPoint;

@@ -89,8 +89,8 @@ public class CameraController : MonoBehaviour
                 targetRot.y = 20;
                 if (inVehicle)
                 {
-                    float xAngle = Mathf.Abs(Input.GetAxis("Horizontal")) < 0.1f ? TouchButton.vehicleDir.x : Input.GetAxis("Horizontal");
-                    vehicleCameraAngle = Mathf.Lerp(vehicleCameraAngle, xAngle, Time.deltaTime * 2);
+                    float steerInput = Mathf.Abs(Input.GetAxis("Horizontal")) < 0.1f ? TouchButton.vehicleDir.x : Input.GetAxis("Horizontal");
+                    vehicleCameraAngle = Mathf.Lerp(vehicleCameraAngle, steerInput, Time.deltaTime * 2);
                     targetRot.x += Vector3.Dot(transform.right, rigidbody.velocity.normalized) * magnitude * 0.4f + vehicleCameraAngle * magnitude * 0.4f;
                 }
                 else
@@ -105,13 +105,13 @@ public class CameraController : MonoBehaviour
             if (TouchButton._camera)
                 CenterCamera();
 
-            Vector3 wantedTransform = wantedPos + Quaternion.Euler(targetRot.y, targetRot.x, 0) * new Vector3(0, 0, -6);
+            Vector3 wantedCameraPos = wantedPos + Quaternion.Euler(targetRot.y, targetRot.x, 0) * new Vector3(0, 0, -6);
             // In a vehicle the camera snaps to its spot instead of easing in, so it does not fall
             // behind at speed.
             if (inVehicle)
-                transform.position = wantedTransform;
+                transform.position = wantedCameraPos;
             else
-                transform.position = Vector3.Lerp(transform.position, wantedTransform, Time.deltaTime * followSpeed);
+                transform.position = Vector3.Lerp(transform.position, wantedCameraPos, Time.deltaTime * followSpeed);
 
             WallCheck();
             // Look ahead up to 2 units along the velocity when squared speed is over 10 (about 3.2
@@ -141,16 +141,16 @@ public class CameraController : MonoBehaviour
     {
         Vector3 from = player.position + new Vector3(0, 0.8f, 0);
         Vector3 to = transform.position;
-        Vector3 dirr = to - from;
+        Vector3 dir = to - from;
 
-        RaycastHit hitt = new RaycastHit();
-        Ray ray = new Ray(from, dirr);
+        RaycastHit hit = new RaycastHit();
+        Ray ray = new Ray(from, dir);
 
         // A 0.15 radius sphere is cast from chest height toward the camera. On a hit the camera is
         // pulled in to that distance. Triggers are ignored so volumes do not pull it in.
-        if (Physics.SphereCast(ray, 0.15f, out hitt, dirr.magnitude, wallCheckLayers, QueryTriggerInteraction.Ignore))
+        if (Physics.SphereCast(ray, 0.15f, out hit, dir.magnitude, wallCheckLayers, QueryTriggerInteraction.Ignore))
         {
-            transform.position = from + hitt.distance * ray.direction;
+            transform.position = from + hit.distance * ray.direction;
         }
     }
 

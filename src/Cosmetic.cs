@@ -16,10 +16,10 @@ public class Cosmetic
 	{
 		this.unlockId = _id;
 		this.name = _name;
-		GameObject gameObject = Resources.Load("cosmetics") as GameObject;
-		if (_model != string.Empty && gameObject.transform.Find(_model) != null)
+		GameObject cosmeticsPrefab = Resources.Load("cosmetics") as GameObject;
+		if (_model != string.Empty && cosmeticsPrefab.transform.Find(_model) != null)
 		{
-			this.model = gameObject.transform.Find(_model).GetComponent<MeshFilter>().sharedMesh;
+			this.model = cosmeticsPrefab.transform.Find(_model).GetComponent<MeshFilter>().sharedMesh;
 		}
 		else
 		{

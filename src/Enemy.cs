@@ -83,19 +83,19 @@ public class Enemy : MonoBehaviour {
             else
                 yVelocity -= gravity * Time.deltaTime;
 
-            var rot = target.position - transform.position;
-            var q = Quaternion.Euler(0, Mathf.Atan2(rot.x, rot.z) * Mathf.Rad2Deg, 0);
+            var toTarget = target.position - transform.position;
+            var q = Quaternion.Euler(0, Mathf.Atan2(toTarget.x, toTarget.z) * Mathf.Rad2Deg, 0);
             q = Quaternion.RotateTowards(transform.rotation, q, 5);
 
             if (movementType == MovementType.Fly)
-                dir = (rot + Vector3.down).normalized * speed;
+                dir = (toTarget + Vector3.down).normalized * speed;
             else if (movementType == MovementType.Swim) {
                 // A swimmer above the water surface is pushed down until it is back inside the
                 // water volume.
                 if (transform.position.y > waterBounds.max.y)
                     dir = Vector3.down;
                 else
-                    dir = rot.normalized * speed;
+                    dir = toTarget.normalized * speed;
             } else
                 dir = q * new Vector3(0, yVelocity, speed) + Vector3.down;
 

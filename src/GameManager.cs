@@ -316,10 +316,10 @@ public class GameManager : MonoBehaviour
 
     if (GameObject.Find("Coin Door") != null)
     {
-      CoinDoor doorDisplay = GameObject.Find("Coin Door").GetComponent<CoinDoor>();
-      if (doorDisplay != null && doorDisplay.doorDisplay != null)
+      CoinDoor coinDoor = GameObject.Find("Coin Door").GetComponent<CoinDoor>();
+      if (coinDoor != null && coinDoor.doorDisplay != null)
       {
-        doorDisplay.doorDisplay.text = coinCount + "/" + CoinDoor.doorCondition; //每捡到一个金币，就往门上显示已经收集的金币数量
+        coinDoor.doorDisplay.text = coinCount + "/" + CoinDoor.doorCondition; //每捡到一个金币，就往门上显示已经收集的金币数量
         Debug.Log("组件GameManager-------OnCoinCollected(111)=" + coinCount + "/" + CoinDoor.doorCondition);
       }
     }

@@ -20,18 +20,18 @@ public class GrabbableObject : MonoBehaviour
         if (isGrabed)
         {
             // 玩家与物体距离的平方
-            float waitPlayer = Vector3.SqrMagnitude(PlayerController.t.position - body.position);
+            float sqrDistToPlayer = Vector3.SqrMagnitude(PlayerController.t.position - body.position);
             // 拉力强度
             float grabStrength = 5 + Vector3.Angle(body.velocity, PlayerController.t.position - body.position) * 0.4f;
 
             // 需要追的时候追
-            if (waitPlayer > 5 && waitPlayer < 100)
+            if (sqrDistToPlayer > 5 && sqrDistToPlayer < 100)
             {
                 body.AddForce((PlayerController.t.position - body.position) * grabStrength, ForceMode.Acceleration);
             }
 
             // 两个目标相距过远，松手
-            if (waitPlayer > 30)
+            if (sqrDistToPlayer > 30)
             {
                 PlayerController.instance.GrabObject(null);
             }

@@ -25,7 +25,7 @@ public class GuardianBoss : MonoBehaviour
     [HideInInspector]
     public bool activated;
     bool paused;
-    bool isInCinmeratic;
+    bool isInCinematic;
     /// <summary>
     /// Seconds to wait before each ground attack. The index advances only after a ground attack
     /// completes and wraps to 0 at the end.
@@ -60,7 +60,7 @@ public class GuardianBoss : MonoBehaviour
     {
         // Polls every frame, so the boss starts on the first frame after the cinematic queue
         // finishes.
-        if (isInCinmeratic && !CinematicManager.instance.isRunning)
+        if (isInCinematic && !CinematicManager.instance.isRunning)
         {
             StartBoss();
         }
@@ -113,7 +113,7 @@ public class GuardianBoss : MonoBehaviour
     {
         if (!activated && other.CompareTag("Player"))
         {
-            isInCinmeratic = true;
+            isInCinematic = true;
             transform.GetChild(0).gameObject.SetActive(true); //wake up model
             transform.GetChild(1).gameObject.SetActive(true); //wake up fx
             PlayerController.instance.StopVelocity();
@@ -160,7 +160,7 @@ public class GuardianBoss : MonoBehaviour
 
     void StartBoss()
     {
-        isInCinmeratic = false;
+        isInCinematic = false;
         activated = true;
         GetComponent<CapsuleCollider>().enabled = true;
         // First ground attack fires after the first sequence entry, measured from the fight start.

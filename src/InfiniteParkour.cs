@@ -53,7 +53,7 @@ public class InfiniteParkour : MonoBehaviour
         float coinChance = coinAmounts[Mathf.Clamp(difficulty / 15, 0, coinAmounts.Length - 1)];
         float maxX = -1000;
         float minX = 1000;
-        float maxY = 0;
+        float bottomY = 0;
         for (int i = 0; i < 15; i++)
         {
             difficulty += 1;
@@ -85,18 +85,18 @@ public class InfiniteParkour : MonoBehaviour
                 if (i == 14)
                 {
                     // On the last step one wall is placed behind the column, spanning the x range
-                    // seen and the height from the first step (maxY) to the top, with 4 and 2
+                    // seen and the height from the first step (bottomY) to the top, with 4 and 2
                     // units of margin.
-                    Instantiate(verticalWall, new Vector3((maxX + minX) / 2, (maxY + pos.y) / 2, pos.z + 3), Quaternion.identity, transform).transform.localScale = new Vector3(4 + (maxX - minX), 2 + (pos.y - maxY), 3);
+                    Instantiate(verticalWall, new Vector3((maxX + minX) / 2, (bottomY + pos.y) / 2, pos.z + 3), Quaternion.identity, transform).transform.localScale = new Vector3(4 + (maxX - minX), 2 + (pos.y - bottomY), 3);
                     // Reset
                     minX = 1000;
                     maxX = -1000;
                 }
                 else if (i == 0)
                 {
-                    // maxY actually holds the height of the first platform, used as the wall's
+                    // bottomY holds the height of the first platform, used as the wall's
                     // lower edge.
-                    maxY = pos.y;
+                    bottomY = pos.y;
                 }
             }
             // 奖励泳池

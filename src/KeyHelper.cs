@@ -25,14 +25,14 @@ public class KeyHelper : MonoBehaviour {
         }
     }
 
-    public void SetCage(int cage)
+    public void SetCage(int bearID)
     {
-        Debug.Log("组件KeyHelper--------SetCage()="+cage);
+        Debug.Log("组件KeyHelper--------SetCage()="+bearID);
         Transform parent = GameObject.Find("Cages").transform;
         // Exactly 8 children are expected under Cages; fewer would throw.
         for (int i = 0; i < 8; i++)
         {
-            if (parent.GetChild(i).GetComponent<BearCage>().bearID == cage)
+            if (parent.GetChild(i).GetComponent<BearCage>().bearID == bearID)
             {
                 cagePos = parent.GetChild(i).position;
             }

@@ -46,14 +46,14 @@ public static class LanguageManager
         // English is merged second and never overwrites keys the chosen language already set.
         if (language != "english")//再加载英文数据
         {
-            XmlDocument xmlDoc2 = new XmlDocument();
-            xmlDoc2.XmlResolver = null;
-            TextAsset textAsset2 = Resources.Load("Languages/english") as TextAsset;
-            xmlDoc2.LoadXml(textAsset2.text);
-            Debug.Log("组件LanguageManager-------SetLanguage(textAsset2)=" + textAsset2.text);
-            XmlNode root2 = xmlDoc2.DocumentElement;
-            if (root2 != null)
-                foreach (XmlElement node in root2)
+            XmlDocument englishDoc = new XmlDocument();
+            englishDoc.XmlResolver = null;
+            TextAsset englishAsset = Resources.Load("Languages/english") as TextAsset;
+            englishDoc.LoadXml(englishAsset.text);
+            Debug.Log("组件LanguageManager-------SetLanguage(englishAsset)=" + englishAsset.text);
+            XmlNode englishRoot = englishDoc.DocumentElement;
+            if (englishRoot != null)
+                foreach (XmlElement node in englishRoot)
                     if (!lang.ContainsKey(node.GetAttribute("key")))
                         lang.Add(node.GetAttribute("key"), node.InnerText.Replace("//", "\n"));
         }

@@ -124,9 +124,9 @@ public class MainMenuController : MonoBehaviour
 			float _speed = 3.5f;
 			// Runs for 2.5 seconds and then snaps to the end values, since frame-rate Lerp only
 			// approaches the target.
-			float _time = Time.time + 2.5f;
+			float endTime = Time.time + 2.5f;
 
-			while (_time > Time.time)
+			while (endTime > Time.time)
 			{
 				logo.anchoredPosition = Vector2.Lerp(logo.anchoredPosition, Vector2.zero, Time.deltaTime * _speed);
 				logo.sizeDelta = Vector2.Lerp(logo.sizeDelta, new Vector2(512, 175), Time.deltaTime * _speed);

@@ -212,11 +212,11 @@ public class PlayerController : MonoBehaviour
         {
             // A dive only counts as an attack while horizontal speed is above 10 (squared length
             // above 100); a slower dive into a wall just ends the dive instead of bouncing back.
-            bool canAttack = FlatDir().sqrMagnitude > 10 * 10;
+            bool diveCanHit = FlatDir().sqrMagnitude > 10 * 10;
 
             if (Physics.Raycast(transform.position, transform.forward, 2, groundCheckLayers, QueryTriggerInteraction.Ignore))
             {
-                if (canAttack)
+                if (diveCanHit)
                 {
                     SetDash(-transform.forward * 3);
                     StartCoroutine(KnockAnimation());
@@ -224,8 +224,8 @@ public class PlayerController : MonoBehaviour
                 else CancelDiving();
             }
 
-            attackTrigger.SetActive(canAttack);
-            isAttacking = canAttack;
+            attackTrigger.SetActive(diveCanHit);
+            isAttacking = diveCanHit;
 
             if (dashDirection != Vector2.zero && Joystick.input != Vector2.zero)
             {
@@ -770,8 +770,8 @@ public class PlayerController : MonoBehaviour
 
         if (lastEnemy != null)
         {
-            Vector3 dirr = lastEnemy.position - transform.position;
-            float angle = Mathf.Atan2(dirr.x, dirr.z) * 180 / Mathf.PI;
+            Vector3 toEnemy = lastEnemy.position - transform.position;
+            float angle = Mathf.Atan2(toEnemy.x, toEnemy.z) * 180 / Mathf.PI;
 
             // Pushes the player away from the damage source at walking speed while facing it.
             SetDash(Quaternion.Euler(0, angle, 0) * new Vector3(0, 0, -speed));

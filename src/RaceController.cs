@@ -46,8 +46,8 @@ public class RaceController : MonoBehaviour
 			if (bestTime > time || bestTime == 0)
 				bestTime = time;
 			if (coinsHolder.childCount < 200) {
-                int cc = Mathf.Clamp(Mathf.CeilToInt(Mathf.Exp((time - 27) * -0.1F) * 25), 4, 30);
-                for (int i = 0; i < cc; i++)
+                int coinsToSpawn = Mathf.Clamp(Mathf.CeilToInt(Mathf.Exp((time - 27) * -0.1F) * 25), 4, 30);
+                for (int i = 0; i < coinsToSpawn; i++)
                     Instantiate(coinsHolder.GetChild(0), transform.position + new Vector3(i % 2 != 0 ? 1 : -1, 2, 5 + (i / 2) * 4), Quaternion.identity, coinsHolder);
             }
 			coinsHolder.GetComponent<CoinsAnimation>().UpdateCoins();

@@ -333,13 +333,13 @@ public class SettingsManager : MonoBehaviour
         while (true)
         {
             Projector[] projectors = GameObject.FindObjectsOfType<Projector>();
-            Vector3 camTransform = Camera.main.transform.position;
+            Vector3 camPosition = Camera.main.transform.position;
 
             for (int i = 0; i < projectors.Length; i++)
             {
                 if (projectors[i].gameObject.name == "Shadow")
                 {
-                    projectors[i].enabled = Vector3.SqrMagnitude(projectors[i].transform.position - camTransform) < 600;
+                    projectors[i].enabled = Vector3.SqrMagnitude(projectors[i].transform.position - camPosition) < 600;
                 }
             }
 

@@ -43,11 +43,11 @@ public class SpawnPuzzleBall : MonoBehaviour
     {
         // Set straight away so FixedUpdate does not start a second coroutine.
         keyCollected = true;
-        Transform targetPos = PlayerController.t;
+        Transform target = PlayerController.t;
         // The key follows the player until it is destroyed, presumably when it is collected.
         while (key != null)
         {
-            key.position = Vector3.Lerp(key.position, targetPos.position, Time.deltaTime * 4f);
+            key.position = Vector3.Lerp(key.position, target.position, Time.deltaTime * 4f);
             yield return new WaitForEndOfFrame();
         }
     }

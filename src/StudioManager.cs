@@ -343,10 +343,10 @@ public class StudioManager : MonoBehaviour
 		else
 		{
 			// Duplicate refund, indexed by rarity in the same order as prices and rarityColors.
-			int[] array = new int[3] { 25, 100, 250 };
-			this.studioUI.Find("Case Opening/Win/Text").GetComponent<Text>().text = LanguageManager.GetText("ui_cosm_already_own") + "\n" + CosmeticsManager.cosmeticList[r].name + " !\n" + LanguageManager.GetText("ui_cosm_won") + " " + array[(int)CosmeticsManager.cosmeticList[r].rarity] + " " + LanguageManager.GetText("ui_cosm_instead");
+			int[] refunds = new int[3] { 25, 100, 250 };
+			this.studioUI.Find("Case Opening/Win/Text").GetComponent<Text>().text = LanguageManager.GetText("ui_cosm_already_own") + "\n" + CosmeticsManager.cosmeticList[r].name + " !\n" + LanguageManager.GetText("ui_cosm_won") + " " + refunds[(int)CosmeticsManager.cosmeticList[r].rarity] + " " + LanguageManager.GetText("ui_cosm_instead");
 			Debug.Log("组件StudioManager--------CaseOpening(111)=" + this.studioUI.Find("Case Opening/Win/Text").GetComponent<Text>().text);
-			money += array[(int)CosmeticsManager.cosmeticList[r].rarity];
+			money += refunds[(int)CosmeticsManager.cosmeticList[r].rarity];
 		}
 		// The 75-coin price is taken after any duplicate refund is added. An Epic duplicate at 75
 		// coins ends at 75 + 250 - 75 = 250.

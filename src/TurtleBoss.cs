@@ -14,7 +14,7 @@ public class TurtleBoss : MonoBehaviour
     /// <summary>
     /// Starts stunned and invulnerable; stun and paused together block all movement.
     /// </summary>
-    bool invulnerable = true, stun = true, paused, isInCinmeratic;
+    bool invulnerable = true, stun = true, paused, isInCinematic;
     float speed = 15f;
     Vector2 direction = Vector2.left;
 
@@ -48,7 +48,7 @@ public class TurtleBoss : MonoBehaviour
     //Start Boss
     private void StartBoss()
     {
-        isInCinmeratic = false;
+        isInCinematic = false;
         Camera.main.GetComponent<CameraController>().mode = CameraController.CameraMode.Focus;
         transform.GetChild(1).GetComponent<BoxCollider>().enabled = true;
         activated = true;
@@ -72,7 +72,7 @@ public class TurtleBoss : MonoBehaviour
 	#region
 	public IEnumerator StartCinematic()
     {
-        isInCinmeratic = true;
+        isInCinematic = true;
         player.GetComponent<PlayerController>().StopVelocity();
         player.position = transform.position + new Vector3(0, 50, 0);
         transform.Find("Enable Trigger").gameObject.SetActive(false);
@@ -117,7 +117,7 @@ public class TurtleBoss : MonoBehaviour
     //Update
     private void Update()
     {
-        if (isInCinmeratic && !CinematicManager.instance.isRunning) StartBoss();
+        if (isInCinematic && !CinematicManager.instance.isRunning) StartBoss();
         if (activated && !stun && !paused) transform.Rotate(0, Time.deltaTime * 600.0f, 0);
     }
 

@@ -133,18 +133,17 @@ public class UndergroundFX : MonoBehaviour
         if (!enter)
             GameObject.Find("Directional Light").GetComponent<Light>().enabled = true;
         float transitionTime = Time.time + 0.5f;
-        // This local shadows the field. Starting from the current ambient lets an interrupted fade
-        // continue from where it stopped.
-        Color[] startColors = new Color[] { RenderSettings.ambientSkyColor, RenderSettings.ambientEquatorColor, RenderSettings.ambientGroundColor };
+        // Starting from the current ambient lets an interrupted fade continue from where it stopped.
+        Color[] fromColors = new Color[] { RenderSettings.ambientSkyColor, RenderSettings.ambientEquatorColor, RenderSettings.ambientGroundColor };
 
         while (Time.time < transitionTime)
         {
             // The factor 2 matches the 0.5 s duration: with 0.5 s left alpha is 0, and with 0.25 s
             // left it is 0.5.
             float alpha = 1 - (transitionTime - Time.time) * 2;
-            RenderSettings.ambientSkyColor = Color.Lerp(startColors[0], targetColors[0], alpha);
-            RenderSettings.ambientEquatorColor = Color.Lerp(startColors[1], targetColors[1], alpha);
-            RenderSettings.ambientGroundColor = Color.Lerp(startColors[2], targetColors[2], alpha);
+            RenderSettings.ambientSkyColor = Color.Lerp(fromColors[0], targetColors[0], alpha);
+            RenderSettings.ambientEquatorColor = Color.Lerp(fromColors[1], targetColors[1], alpha);
+            RenderSettings.ambientGroundColor = Color.Lerp(fromColors[2], targetColors[2], alpha);
             if (enter)
                 GameObject.Find("Directional Light").GetComponent<Light>().intensity = 1f - alpha;
             else

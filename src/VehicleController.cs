@@ -24,7 +24,7 @@ public class VehicleController : MonoBehaviour
 
 	private bool playerInVehicle;
 
-	private float nextVehicleExit;
+	private float nextVehicleEntry;
 
 	private AudioSource engineAudio, windAudio;
 	private Vector2 input;
@@ -119,11 +119,11 @@ public class VehicleController : MonoBehaviour
 
 			if (grounded)
 			{
-				float cheat = 2;
+				float brakeMultiplier = 2;
 				// Reversing accelerates at half rate and, on the next lines, tops out at a quarter
 				// of maxSpeed (10); braking doubles the force.
 				float carAcceleration = flip <= 0 && !stop ? acceleration / 2 : acceleration;
-				carAcceleration = !stop ? carAcceleration : carAcceleration * cheat;
+				carAcceleration = !stop ? carAcceleration : carAcceleration * brakeMultiplier;
 				float carMaxSpeed = flip <= 0 ? (maxSpeed / 4) : maxSpeed;
 
 				// Braking is allowed past the speed cap so the car can always slow down.
@@ -149,18 +149,18 @@ public class VehicleController : MonoBehaviour
 			}
 			else
 			{
-				float cheat = 2;
+				float airControl = 2;
 				// In the air, input rotates the body around its own axes so the player can level
 				// the car before landing.
-				body.AddTorque(transform.rotation * new Vector3(input.y * cheat, 0, -input.x * cheat), ForceMode.Acceleration);
+				body.AddTorque(transform.rotation * new Vector3(input.y * airControl, 0, -input.x * airControl), ForceMode.Acceleration);
 			}
 
 			// Ratio of speed to maxSpeed: at 20 of 40 it is 0.5, giving wind volume 0.1 times sfx
 			// volume and a field of view of 75.
-			float windPitch = Mathf.Abs(forwardVelocity / maxSpeed);
-			windAudio.volume = windPitch * windPitch * 0.4f * GameManager.sfxVolume;
+			float speedRatio = Mathf.Abs(forwardVelocity / maxSpeed);
+			windAudio.volume = speedRatio * speedRatio * 0.4f * GameManager.sfxVolume;
 
-			Camera.main.fieldOfView = 60 + 30 * windPitch;
+			Camera.main.fieldOfView = 60 + 30 * speedRatio;
 
 			PlayerController.t.localEulerAngles = new Vector3(input.y * 10, 0, -input.x * 10);
 		}
@@ -251,7 +251,7 @@ public class VehicleController : MonoBehaviour
 				}
 			}
 		}
-		else if (other.CompareTag("PlayerAttack") && Time.time > nextVehicleExit && !CinematicManager.instance.isRunning && !PlayerController.instance.inVehicle)
+		else if (other.CompareTag("PlayerAttack") && Time.time > nextVehicleEntry && !CinematicManager.instance.isRunning && !PlayerController.instance.inVehicle)
 		{
 			playerInVehicle = true;
 			PlayerController.instance.SetVehicle(transform);
@@ -298,7 +298,7 @@ public class VehicleController : MonoBehaviour
 	{
 		playerInVehicle = false;
 		// One second of cooldown keeps the exit attack from re-entering the car at once.
-		nextVehicleExit = Time.time + 1;
+		nextVehicleEntry = Time.time + 1;
 		PlayerController.instance.SetVehicle(null);
 
 		wheelFL.localEulerAngles = Vector3.zero;

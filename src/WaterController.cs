@@ -46,12 +46,11 @@ public class WaterController : MonoBehaviour
             byte lines = 11;
             float x = transform.localScale.x / lines;
             float y = transform.localScale.z / lines;
-            // Shadows the scroll speed field and is used only for the wobble.
-            float speed = 0.08f;
+            float wobble = 0.08f;
             Vector2[] uvs = _meshFilter.mesh.uv;
             for (int i = 0; i < uvs.Length; i++)
             {
-                uvs[i] = new Vector2(((i % lines) + FastMath.Sin(Time.time + i * 2) * speed) * x, (Mathf.FloorToInt(i / lines) + FastMath.Cos(Time.time + i * 2) * speed) * y);
+                uvs[i] = new Vector2(((i % lines) + FastMath.Sin(Time.time + i * 2) * wobble) * x, (Mathf.FloorToInt(i / lines) + FastMath.Cos(Time.time + i * 2) * wobble) * y);
             }
             _meshFilter.mesh.uv = uvs;
         }

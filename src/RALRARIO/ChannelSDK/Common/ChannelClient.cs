@@ -116,21 +116,21 @@ namespace RALRARIO.ChannelSDK.Common
 		{
 			Utils.Log("onInitializeFailed");
 			if (OnInitializeFailed != null) {
-				PurchaseResultEventArgs ags = new PurchaseResultEventArgs();
-				ags.Message = error;
-				OnInitializeFailed (this,ags);
+				PurchaseResultEventArgs args = new PurchaseResultEventArgs();
+				args.Message = error;
+				OnInitializeFailed (this,args);
 			}
 		}
 
 		/// <summary>
 		/// The argument holds whatever string the Java side sends, shown through Message.
 		/// </summary>
-		public void onPurchaseSuccess(string error)
+		public void onPurchaseSuccess(string message)
 		{
 			if (OnPurchaseSuccess != null) {
-				PurchaseResultEventArgs ags = new PurchaseResultEventArgs();
-				ags.Message = error;
-				OnPurchaseSuccess (this,ags);
+				PurchaseResultEventArgs args = new PurchaseResultEventArgs();
+				args.Message = message;
+				OnPurchaseSuccess (this,args);
 			}
 			Utils.Log("onPurchaseSuccess");
 		}
@@ -139,9 +139,9 @@ namespace RALRARIO.ChannelSDK.Common
 		{
 			Utils.Log("onPurchaseFailed");
 			if (OnPurchaseFailed != null) {
-				PurchaseResultEventArgs ags = new PurchaseResultEventArgs();
-				ags.Message = error;
-				OnPurchaseFailed (this,ags);
+				PurchaseResultEventArgs args = new PurchaseResultEventArgs();
+				args.Message = error;
+				OnPurchaseFailed (this,args);
 			}
 		}
 
@@ -149,9 +149,9 @@ namespace RALRARIO.ChannelSDK.Common
 		{
 			Utils.Log("onResumePurchase");
 			if (OnResumePurchase != null) {
-				PurchaseResultEventArgs ags = new PurchaseResultEventArgs();
-				ags.Message = ProductId;
-				OnResumePurchase (this,ags);
+				PurchaseResultEventArgs args = new PurchaseResultEventArgs();
+				args.Message = ProductId;
+				OnResumePurchase (this,args);
 			}
 		}
 		#endregion
@@ -184,14 +184,14 @@ namespace RALRARIO.ChannelSDK.Common
 
         public event EventHandler<PurchaseResultEventArgs> OnInitializeSuccess;
 
-        public void onInitializeSuccess(string error)
+        public void onInitializeSuccess(string message)
         {
             Utils.Log("onInitializeSuccess");
             if (OnInitializeSuccess != null)
             {
-                PurchaseResultEventArgs ags = new PurchaseResultEventArgs();
-                ags.Message = error;
-                OnInitializeSuccess(this, ags);
+                PurchaseResultEventArgs args = new PurchaseResultEventArgs();
+                args.Message = message;
+                OnInitializeSuccess(this, args);
             }
         }
 
